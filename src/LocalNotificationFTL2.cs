@@ -123,4 +123,6 @@ public class LocalNotificationFTL2 : MonoBehaviour, ILocalNotificationPerGame {
 		return paramCust.p_localNotificationConfig;
 	}
 
+	void OnApplicationPause(bool pausing) { GetComponent<SoldaRio.LocalNotificationAdapter>().Bridge_OnApplicationPause(pausing); }
+
 }

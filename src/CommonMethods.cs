@@ -1,0 +1,9 @@
+using System;
+
+public static class CommonMethods
+{
+    public static string GetUserID()
+    {
+        return Guid.NewGuid().ToString();
+    }
+}

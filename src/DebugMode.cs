@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class DebugMode : MonoBehaviour
+{
+	public GameObject m_segmentToTest;
+}

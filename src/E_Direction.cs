@@ -1,0 +1,6 @@
+public enum E_Direction
+{
+	Left,
+	Right,
+	Random
+}

@@ -1,0 +1,8 @@
+public enum E_Sound
+{
+	GameOver,
+	PersonalBest,
+	ScoreCount,
+	LevelUnlocked,
+	Touch
+}

@@ -1,0 +1,63 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// Records the finished run when the game-over screen opens and shows its score and the best one.
+/// </summary>
+public class GameOverRankManager : MonoBehaviour
+{
+    public TextMesh m_scoreText;
+    public TextMesh m_bestText;
+
+    void OnEnable()
+    {
+        GameManager.OnGameRestart += OnGameRestart;
+    }
+
+    void OnDisable()
+    {
+        GameManager.OnGameRestart -= OnGameRestart;
+    }
+
+    void Start()
+    {
+        GameManager gameManager = SingletonPerScene<GameManager>.Instance;
+        StatsManager stats = SingletonPerScene<StatsManager>.Instance;
+        SoundManager sound = SingletonPerScene<SoundManager>.Instance;
+
+        gameManager.SetupGameOverScreen();
+
+        int score = stats.Score;
+        if (score > stats.HighScore)
+        {
+            stats.HighScore = score;
+            stats.SaveHighScoreToPrefs();
+            sound.PlaySound(E_Sound.PersonalBest);
+        }
+        stats.UpdateHistoryScoresAndDistance();
+
+        TilesManager tiles = gameManager.m_tilesManager;
+        if (tiles.TileToUnlock != null)
+        {
+            // While the x2 reward runs, the run counts twice towards the next segment.
+            tiles.UpdateProgressScore();
+            if (new RewardLogic().IsDoubleMultiplerOn())
+                tiles.UpdateProgressScore();
+
+            if (tiles.UnlockNextTileAndResetProgress())
+                sound.PlaySound(E_Sound.LevelUnlocked);
+        }
+
+        SingletonPerScene<RateMeLikeMe>.Instance.TryShowRateMePopup(score, tiles.p_tileUnlockedInTurn);
+        FindObjectOfType<SaveLoadManager>().SaveOnRestart();
+
+        m_scoreText.text = score.ToString();
+        m_bestText.text = stats.HighScore.ToString();
+    }
+
+    void OnGameRestart()
+    {
+        SingletonPerScene<GameManager>.Instance.SetupGamePlayOnRestarting();
+        SceneManager.UnloadScene("GameOverRank");
+    }
+}

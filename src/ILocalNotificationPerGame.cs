@@ -1,0 +1,10 @@
+using SimpleJSON;
+
+public interface ILocalNotificationPerGame
+{
+    bool IsNotificationAllowed(JSONNode conditionsNode);
+    string GetRealMessage(string msg);
+    string GetCountryCode();
+    string GetJsonStringFromPlayfab();
+    string GetDataFromGTM();
+}

@@ -1,0 +1,6 @@
+public interface IStoresMethod
+{
+    bool p_IsConnected { get; }
+    void RestorePurchases();
+    void ConnectToStore();
+}

@@ -1,0 +1,7 @@
+public interface ITweenEvent
+{
+	void OnStart();
+	void OnResume();
+	void OnPause();
+	void OnRestart();
+}

@@ -1,0 +1,5 @@
+public class ProductInfo
+{
+    public string name;
+    public int amount;
+}

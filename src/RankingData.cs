@@ -1,0 +1,4 @@
+public struct RankingData
+{
+    public long m_score;
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class StoreItem
+{
+    public string storeId;
+    public string name;
+}

@@ -1,0 +1,6 @@
+public class StoreTransactionInfo
+{
+    public string productIdentifier;
+    public string transactionIdentifier;
+    public string base64EncodedTransactionReceipt;
+}

@@ -1,0 +1,8 @@
+public class VictoryRewardLogic
+{
+    public enum VictoryReward
+    {
+        FastForward,
+        DoubleMultiplier
+    }
+}

@@ -1,0 +1,15 @@
+// Plain stand-in for the PlayFab client SDK's request and result models (the game's server, not rebuilt).
+using System.Collections.Generic;
+
+namespace PlayFab.ClientModels
+{
+	public class GetTitleDataRequest
+	{
+		public List<string> Keys;
+	}
+
+	public class GetTitleDataResult
+	{
+		public Dictionary<string, string> Data;
+	}
+}
