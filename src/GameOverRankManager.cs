@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -12,11 +13,15 @@ public class GameOverRankManager : MonoBehaviour
     void OnEnable()
     {
         GameManager.OnGameRestart += OnGameRestart;
+        GameManager.OnRateMeClosed += OnPopupClosed;
+        GameManager.OnLikeMeClosed += OnPopupClosed;
     }
 
     void OnDisable()
     {
         GameManager.OnGameRestart -= OnGameRestart;
+        GameManager.OnRateMeClosed -= OnPopupClosed;
+        GameManager.OnLikeMeClosed -= OnPopupClosed;
     }
 
     void Start()
@@ -53,6 +58,21 @@ public class GameOverRankManager : MonoBehaviour
 
         m_scoreText.text = score.ToString();
         m_bestText.text = stats.HighScore.ToString();
+    }
+
+    /// <summary>
+    /// A rate-me or like-me pop-up over this screen gives input back to the main camera when it
+    /// closes; the screen takes it again on the next frame.
+    /// </summary>
+    void OnPopupClosed()
+    {
+        StartCoroutine(TakeInputBack());
+    }
+
+    IEnumerator TakeInputBack()
+    {
+        yield return 0;
+        SingletonPerScene<GameManager>.Instance.SetupGameOverScreen();
     }
 
     void OnGameRestart()
