@@ -314,6 +314,8 @@ public static class Scenes
 		effect.flySpr = Obj("FlySprite").AddComponent<SpriteRenderer>();
 		effect.maskBgSpr = Obj("MaskSprite", pos: new Vector3(100f, 0f, -1f)).AddComponent<SpriteRenderer>();
 		effect.teethLogic = teeth;
+		// Pitch 0.7 -> 0.3 -> 0.6 while slowing (held at 0.6 like the time), 0.6 -> 1 at the end.
+		effect.slowMoPitchCurve = new AnimationCurve(new Keyframe(0f, 0.7f), new Keyframe(0.6f, 0.3f), new Keyframe(1f, 0.6f));
 	}
 
 	static void Texts(Transform rig)

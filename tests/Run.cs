@@ -21,6 +21,13 @@ public static class Run
 			s_registered = true;
 		}
 		Host.Reset();
+		// A launch is a new process: the static events that the game never resets start empty.
+		GameManager.OnPowerUpStart = null;
+		GameManager.OnPowerUpEnded = null;
+		GameManager.OnCharacterDotSpawned = null;
+		GameManager.OnOpenCustomAds = null;
+		GameManager.OnEulaClosed = null;
+		LanguageManager.ChangeLanguage = () => { };
 		PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "game-tests-PlayerPrefs.txt");
 		if (fresh)
 		{
