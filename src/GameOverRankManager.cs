@@ -61,8 +61,9 @@ public class GameOverRankManager : MonoBehaviour
     }
 
     /// <summary>
-    /// A rate-me or like-me pop-up over this screen gives input back to the main camera when it
-    /// closes; the screen takes it again on the next frame.
+    /// A rate-me or like-me pop-up over this screen gives input back to the main camera and the
+    /// state BeforeGameplay when it closes; the screen takes input and the GameOver state back on
+    /// the next frame, so a reward video then counts as a reward, not a resurrect.
     /// </summary>
     void OnPopupClosed()
     {
@@ -72,7 +73,7 @@ public class GameOverRankManager : MonoBehaviour
     IEnumerator TakeInputBack()
     {
         yield return 0;
-        SingletonPerScene<GameManager>.Instance.SetupGameOverScreen();
+        SingletonPerScene<GameManager>.Instance.SetupGamePlayOnPopupClose(GameObject.FindGameObjectWithTag("GameOverCamera").GetComponent<Camera>(), E_GameState.GameOver);
     }
 
     void OnGameRestart()

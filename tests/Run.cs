@@ -28,7 +28,7 @@ public static class Run
 		GameManager.OnOpenCustomAds = null;
 		GameManager.OnEulaClosed = null;
 		LanguageManager.ChangeLanguage = () => { };
-		PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "game-tests-PlayerPrefs.txt");
+		PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "game-tests-PlayerPrefs-" + System.Environment.ProcessId + ".txt");
 		if (fresh)
 		{
 			PlayerPrefs.DeleteAll();
