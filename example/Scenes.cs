@@ -259,7 +259,9 @@ public static class Scenes
 		GameObject language = Button(rig, "LanguageButton", 0.15f, 0.92f, "LanguageClicked");
 		language.AddComponent<LanguageManager>().language = language.AddComponent<TextMesh>();
 		Button(rig, "AboutButton", 0.5f, 0.92f, "AboutPressed");
-		Social(rig, "SignInButton", 0.15f, 0.08f, SocialButtons.ButtonType.GameCenter).AddComponent<TweenSocialButtonShake>().m_angle = 10f;
+		TweenSocialButtonShake shake = Social(rig, "SignInButton", 0.15f, 0.08f, SocialButtons.ButtonType.GameCenter).AddComponent<TweenSocialButtonShake>();
+		shake.m_angle = 10f;
+		shake.motion_speed = 0.2f;
 		Social(rig, "LeaderboardsButton", 0.85f, 0.08f, SocialButtons.ButtonType.Leaderboards);
 	}
 

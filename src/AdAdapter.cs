@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using UnityEngine;
 
 /// <summary>
@@ -85,11 +86,19 @@ public class AdAdapter : MonoBehaviour
     void OnGameOver()
     {
         if (!AdsRemoved() && m_ads.IsBannerLoaded())
-        {
-            m_ads.ShowBannerAd();
-            if (OnBannerVisible != null)
-                OnBannerVisible(true);
-        }
+            StartCoroutine(ShowBannerWithGameOverScreen());
+    }
+
+    // The game-over screen (with its ScorePositioner) opens a moment after OnGameOver; the banner
+    // comes the frame after it, so the screen hears OnBannerVisible.
+    IEnumerator ShowBannerWithGameOverScreen()
+    {
+        while (GameManager.Instance.GameState != E_GameState.GameOver)
+            yield return null;
+        yield return null;
+        m_ads.ShowBannerAd();
+        if (OnBannerVisible != null)
+            OnBannerVisible(true);
     }
 
     void OnGameRestart()

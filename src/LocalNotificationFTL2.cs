@@ -32,14 +32,14 @@ public class LocalNotificationFTL2 : MonoBehaviour, ILocalNotificationPerGame {
 		{
 			// Bounds are exclusive: score_less 100 passes only while the score is 99 or lower, and
 			// score_more 100 only from 101 up.
-			if(conditionsNode["score_less"] != null && conditionsNode["score_less"].AsInt >= currentScore) return false;
-			if(conditionsNode["score_more"] != null && conditionsNode["score_more"].AsInt <= currentScore) return false;
+			if(conditionsNode["score_less"] != null && conditionsNode["score_less"].AsInt <= currentScore) return false;
+			if(conditionsNode["score_more"] != null && conditionsNode["score_more"].AsInt >= currentScore) return false;
 		}
 		
 		if(conditionsNode["total_distance_less"] != null || conditionsNode["total_distance_more"] != null)
 		{
-			if(conditionsNode["total_distance_less"] != null && conditionsNode["total_distance_less"].AsInt >= currentDistance) return false;
-			if(conditionsNode["total_distance_more"] != null && conditionsNode["total_distance_more"].AsInt <= currentDistance) return false;
+			if(conditionsNode["total_distance_less"] != null && conditionsNode["total_distance_less"].AsInt <= currentDistance) return false;
+			if(conditionsNode["total_distance_more"] != null && conditionsNode["total_distance_more"].AsInt >= currentDistance) return false;
 		}
 		
 		// all_unlocked must equal whether no tile is left to unlock.

@@ -9,7 +9,7 @@ public class StatsManager : SingletonPerScene<StatsManager> {
 	#region Public Properties
 	public float m_scoreFactor = 1f;
 	public Transform m_scoreReferenceTarget;
-	public static Action<int> OnScoreChanged;
+	public static Action<int> OnScoreChanged = (a) => {};
 	public Transform m_markersPlaceholder;
 	public Transform m_markerPrefab;
 	public Transform m_markerHighscorePrefab;

@@ -39,6 +39,8 @@ public static class Run
 		System.Console.SetOut(s_log);
 		Host.Start("Loading");
 		Host.Run(0.5f);
+		for (int i = 0; i < 600 && GameManager.Instance == null; i++)
+			Host.Frame();
 		if (acceptEula && GameManager.Instance.GameState == E_GameState.Eula)
 			Do("tap 0.5 0.3");
 	}
