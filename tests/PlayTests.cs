@@ -146,6 +146,19 @@ public class PlayTests
 	}
 
 	[Fact]
+	public void TheWeightsGoToTheLatestUnlockedSegmentsThatDifferFromTheTopOne()
+	{
+		Run.Launch();
+		TilesManager tiles = Object.FindObjectOfType<TilesManager>();
+		tiles.m_lastestTilesProb = new[] { 1f }; // the latest segment other than the top one, always
+		int[] before = new[] { "Segment1", "Segment2", "Segment3" }.Select(b => PlayerPrefs.GetInt("Spawned" + b)).ToArray();
+		Run.Play(8f);
+		int[] after = new[] { "Segment1", "Segment2", "Segment3" }.Select(b => PlayerPrefs.GetInt("Spawned" + b)).ToArray();
+		Assert.Equal(before[0], after[0]);
+		Assert.True(after[1] > before[1] && after[2] > before[2]);
+	}
+
+	[Fact]
 	public void UnlockProgressUnlocksSegment15ForTheNextLoad()
 	{
 		Run.Launch();

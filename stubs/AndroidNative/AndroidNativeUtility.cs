@@ -17,12 +17,10 @@ public class AndroidNativeUtility : Singleton<AndroidNativeUtility>
 
 public class AN_PackageCheckResult
 {
-	public readonly string packageName;
 	private readonly bool m_succeeded;
 
 	public AN_PackageCheckResult(string packageName, bool succeeded)
 	{
-		this.packageName = packageName;
 		m_succeeded = succeeded;
 	}
 

@@ -41,9 +41,6 @@ public class AndroidNotificationBuilder
 	private readonly string m_title;
 	private readonly string m_message;
 	private readonly int m_time;
-	private bool m_showIfAppIsForeground;
-	private string m_iconName;
-	private string m_largeIcon;
 
 	public AndroidNotificationBuilder(int id, string title, string message, int time)
 	{
@@ -59,7 +56,7 @@ public class AndroidNotificationBuilder
 	/// <summary>Seconds from scheduling until the notification fires.</summary>
 	public int Time { get { return m_time; } }
 
-	public void ShowIfAppIsForeground(bool show) { m_showIfAppIsForeground = show; }
-	public void SetIconName(string iconName) { m_iconName = iconName; }
-	public void SetLargeIcon(string largeIcon) { m_largeIcon = largeIcon; }
+	public void ShowIfAppIsForeground(bool show) { }
+	public void SetIconName(string iconName) { }
+	public void SetLargeIcon(string largeIcon) { }
 }

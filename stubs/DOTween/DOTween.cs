@@ -7,12 +7,12 @@ namespace DG.Tweening
 {
 	public delegate void TweenCallback();
 
-	public enum LogBehaviour { Default, Verbose, ErrorsOnly }
-	public enum Ease { Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic, InBack, OutBack, InOutBack }
-	public enum LoopType { Restart, Yoyo, Incremental }
-	public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
+	public enum LogBehaviour { ErrorsOnly }
+	public enum Ease { Linear, OutSine, OutQuad, InOutQuad, InCubic, OutCubic, OutBack }
+	public enum LoopType { Restart, Yoyo }
+	public enum RotateMode { Fast, WorldAxisAdd }
 	public enum PathType { Linear, CatmullRom }
-	public enum PathMode { Ignore, Full3D, TopDown2D, Sidescroller2D }
+	public enum PathMode { Full3D }
 
 	public interface IDOTweenInit
 	{

@@ -59,8 +59,8 @@ namespace DG.Tweening
 			return V3(target, () => target.localPosition, v => target.localPosition = v, new Vector3(0f, endValue, 0f), duration, 1, snapping, null);
 		}
 
-		/// <summary>Tweens the local Euler angles. Fast: the short way per axis; FastBeyond360: the plain
-		/// difference; WorldAxisAdd/LocalAxisAdd (or relative): start + endValue, so z -720 spins twice.</summary>
+		/// <summary>Tweens the local Euler angles. Fast: the short way per axis;
+		/// WorldAxisAdd (or relative): start + endValue, so z -720 spins twice.</summary>
 		public static Tweener DOLocalRotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
 		{
 			return V3(target, () => target.localEulerAngles, v => target.localRotation = Quaternion.Euler(v), endValue, duration, -1, false, mode);

@@ -42,23 +42,16 @@ namespace DG.Tweening
 
 		internal static float Evaluate(Ease ease, float t)
 		{
-			const float c1 = 1.70158f, c2 = c1 * 1.525f, c3 = c1 + 1f;
+			const float c1 = 1.70158f, c3 = c1 + 1f;
 			float u = t - 1f;
 			switch (ease)
 			{
-				case Ease.InSine: return 1f - MathF.Cos(t * MathF.PI / 2f);
 				case Ease.OutSine: return MathF.Sin(t * MathF.PI / 2f);
-				case Ease.InOutSine: return (1f - MathF.Cos(MathF.PI * t)) / 2f;
-				case Ease.InQuad: return t * t;
 				case Ease.OutQuad: return 1f - u * u;
 				case Ease.InOutQuad: return t < 0.5f ? 2f * t * t : 1f - 2f * u * u;
 				case Ease.InCubic: return t * t * t;
 				case Ease.OutCubic: return 1f + u * u * u;
-				case Ease.InOutCubic: return t < 0.5f ? 4f * t * t * t : 1f + 4f * u * u * u;
-				case Ease.InBack: return t * t * (c3 * t - c1);
 				case Ease.OutBack: return 1f + u * u * (c3 * u + c1);
-				case Ease.InOutBack:
-					return t < 0.5f ? 2f * t * t * ((c2 + 1f) * 2f * t - c2) : 1f + 2f * u * u * ((c2 + 1f) * 2f * u + c2);
 				default: return t;
 			}
 		}
@@ -70,7 +63,7 @@ namespace DG.Tweening
 		readonly UnityEngine.Object m_target;
 		readonly float m_duration;
 		internal Action m_startup;       // captures the start value (first update, or when its sequence reaches it)
-		internal Action<float> m_apply;  // eased fraction, + loop index for Incremental loops
+		internal Action<float> m_apply;  // eased fraction
 
 		internal Tweener(UnityEngine.Object target, float duration)
 		{
@@ -86,9 +79,9 @@ namespace DG.Tweening
 			if (!m_started) { m_started = true; m_startup(); }
 			m_pos = pos;
 			float local;
-			int k = Loop(pos, out local);
+			Loop(pos, out local);
 			float f = Evaluate(m_ease, m_duration > 0f ? local / m_duration : 1f);
-			m_apply(m_loopType == LoopType.Incremental ? f + k : f);
+			m_apply(f);
 		}
 	}
 

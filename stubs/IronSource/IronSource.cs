@@ -116,10 +116,4 @@ public class IronSource
 	{
 		Debug.Log("IronSource: hideBanner");
 	}
-
-	public void destroyBanner()
-	{
-		Debug.Log("IronSource: destroyBanner");
-		m_bannerLoaded = false;
-	}
 }

@@ -48,4 +48,4 @@ public class IronSourceBannerSize
 	public override string ToString() { return m_description; }
 }
 
-public enum IronSourceBannerPosition { TOP, BOTTOM }
+public enum IronSourceBannerPosition { BOTTOM }

@@ -19,20 +19,15 @@ namespace SimpleJSON
 		public virtual JSONNode this[int index] { get { return new JSONLazyCreator(null, null, index); } set { } }
 		public virtual string Value { get { return ""; } set { } }
 		public virtual int Count { get { return 0; } }
-		public virtual IEnumerable<string> Keys { get { yield break; } }
-		public virtual IEnumerable<JSONNode> Children { get { yield break; } }
 		public virtual void Add(string key, JSONNode item) { }
 		public void Add(JSONNode item) { Add(null, item); }
-		public virtual JSONNode Remove(string key) { return null; }
 		public virtual IEnumerator GetEnumerator() { yield break; }
 
 		public virtual JSONArray AsArray { get { return this as JSONArray; } }
-		public virtual JSONClass AsObject { get { return this as JSONClass; } }
 		public virtual double AsDouble
 		{
 			get { double d; return double.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out d) && !double.IsNaN(d) ? d : 0; }
 		}
-		public virtual float AsFloat { get { return (float)AsDouble; } }
 		public virtual int AsInt
 		{
 			get { int i; if (int.TryParse(Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out i)) return i; double d = AsDouble; return d >= int.MaxValue ? int.MaxValue : d <= int.MinValue ? int.MinValue : (int)d; }
@@ -71,9 +66,6 @@ namespace SimpleJSON
 		public static implicit operator JSONNode(string s) { return s == null ? null : new JSONData(s); }
 		public static implicit operator string(JSONNode d) { return IsNull(d) ? null : d.Value; }
 		public static implicit operator JSONNode(int n) { return new JSONData(n); }
-		public static implicit operator JSONNode(float n) { return new JSONData(n); }
-		public static implicit operator JSONNode(double n) { return new JSONData(n); }
-		public static implicit operator JSONNode(bool b) { return new JSONData(b); }
 
 		internal static void WriteString(StringBuilder sb, string s)
 		{
@@ -222,16 +214,8 @@ namespace SimpleJSON
 			get { return index >= 0 && index < m_dict.Count ? m_dict.GetAt(index).Value : new JSONLazyCreator(this, null, index); }
 			set { if (index >= 0 && index < m_dict.Count) m_dict.SetAt(index, Stored(value)); else Add(null, value); }
 		}
-		public override int Count { get { return m_dict.Count; } }
-		public override IEnumerable<string> Keys { get { return new List<string>(m_dict.Keys); } }
-		public override IEnumerable<JSONNode> Children { get { return new List<JSONNode>(m_dict.Values); } }
 		// Sets or overwrites; a null key gets a fresh unique one.
 		public override void Add(string key, JSONNode item) { m_dict[key ?? Guid.NewGuid().ToString()] = Stored(item); }
-		public override JSONNode Remove(string key)
-		{
-			JSONNode n;
-			return key != null && m_dict.Remove(key, out n) ? n : null;
-		}
 		// Enumerates KeyValuePair<string, JSONNode>.
 		public override IEnumerator GetEnumerator() { return m_dict.GetEnumerator(); }
 
@@ -261,7 +245,6 @@ namespace SimpleJSON
 			set { if (index >= 0 && index < m_list.Count) m_list[index] = Stored(value); else m_list.Add(Stored(value)); }
 		}
 		public override int Count { get { return m_list.Count; } }
-		public override IEnumerable<JSONNode> Children { get { return m_list; } }
 		public override void Add(string key, JSONNode item) { m_list.Add(Stored(item)); }
 		// Enumerates the JSONNode elements.
 		public override IEnumerator GetEnumerator() { return m_list.GetEnumerator(); }
@@ -287,9 +270,6 @@ namespace SimpleJSON
 		internal JSONData(string value, Kind kind) { m_value = value; m_kind = kind; }
 		public JSONData(string value) : this(value ?? "", Kind.String) { }
 		public JSONData(int value) : this(value.ToString(CultureInfo.InvariantCulture), Kind.Number) { }
-		public JSONData(long value) : this(value.ToString(CultureInfo.InvariantCulture), Kind.Number) { }
-		public JSONData(float value) : this(value.ToString(CultureInfo.InvariantCulture), float.IsFinite(value) ? Kind.Number : Kind.String) { }
-		public JSONData(double value) : this(value.ToString(CultureInfo.InvariantCulture), double.IsFinite(value) ? Kind.Number : Kind.String) { }
 		public JSONData(bool value) : this(value ? "true" : "false", Kind.Bool) { }
 		internal static JSONData Null() { return new JSONData("", Kind.Null); }
 
@@ -336,18 +316,13 @@ namespace SimpleJSON
 			get { return m_real is null ? "" : m_real.Value; }
 			set { if (m_real is null) Make(new JSONData(value)); else m_real.Value = value; }
 		}
-		public override int Count { get { return m_real is null ? 0 : m_real.Count; } }
-		public override IEnumerable<string> Keys { get { return m_real is null ? base.Keys : m_real.Keys; } }
-		public override IEnumerable<JSONNode> Children { get { return m_real is null ? base.Children : m_real.Children; } }
 		public override IEnumerator GetEnumerator() { return m_real is null ? base.GetEnumerator() : m_real.GetEnumerator(); }
 		public override void Add(string key, JSONNode item)
 		{
 			if (m_real is null) { if (key == null) Make(new JSONArray()); else Make(new JSONClass()); }
 			m_real.Add(key, item);
 		}
-		public override JSONNode Remove(string key) { return m_real is null ? null : m_real.Remove(key); }
 		public override JSONArray AsArray { get { return (m_real ?? Make(new JSONArray())).AsArray; } }
-		public override JSONClass AsObject { get { return (m_real ?? Make(new JSONClass())).AsObject; } }
 
 		internal override void Write(StringBuilder sb)
 		{

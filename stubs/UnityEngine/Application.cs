@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (not rebuilt): Application and its enums (language, platform, reachability).
+// Stand-in for the Unity engine (not rebuilt): Application and its enums (language, reachability).
 using System;
 using System.Globalization;
 using System.Net.NetworkInformation;
@@ -8,14 +8,13 @@ namespace UnityEngine
 {
     public enum SystemLanguage
     {
-        Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese,
-        Finnish, French, German, Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian,
-        Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish,
-        Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown, Hugarian = Hungarian
+        Chinese, English,
+        French, German, Korean,
+        Polish, Spanish,
+        Unknown
     }
 
-    public enum RuntimePlatform { WindowsEditor = 7, IPhonePlayer = 8, Android = 11 }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
     public static class Application
     {
@@ -30,8 +29,6 @@ namespace UnityEngine
         public static string identifier { get { return "com.company.example"; } }
         public static string version { get { return "1.0"; } }
         public static bool isEditor { get { return false; } }
-        public static bool isMobilePlatform { get { return true; } }
-        public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static int targetFrameRate { get; set; } = -1;
 
         public static NetworkReachability internetReachability
@@ -58,7 +55,6 @@ namespace UnityEngine
             try
             {
                 var ci = CultureInfo.CurrentUICulture;
-                if (ci.TwoLetterISOLanguageName == "nb" || ci.TwoLetterISOLanguageName == "nn") return SystemLanguage.Norwegian;
                 string english = new CultureInfo(ci.TwoLetterISOLanguageName).EnglishName;
                 int cut = english.IndexOf(" (", StringComparison.Ordinal);
                 SystemLanguage lang;

@@ -11,7 +11,7 @@ namespace UnityEngine
         public GameObject gameObject { get { return m_gameObject; } }
         public Transform transform { get { return m_gameObject.transform; } }
         public override string name { get { return m_gameObject.name; } set { m_gameObject.name = value; } }
-        public string tag { get { return m_gameObject.tag; } set { m_gameObject.tag = value; } }
+        public string tag { get { return m_gameObject.tag; } }
         public bool CompareTag(string tag) { return m_gameObject.tag == tag; }
 
         public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
@@ -59,18 +59,14 @@ namespace UnityEngine
             return routine == null ? null : Host.StartCoroutine(this, routine, methodName);
         }
         public void StopCoroutine(Coroutine routine) { if (routine != null) Host.StopCoroutines(this, c => c == routine); }
-        public void StopCoroutine(IEnumerator routine) { Host.StopCoroutines(this, c => c.m_routine == routine); }
         public void StopCoroutine(string methodName) { Host.StopCoroutines(this, c => c.m_name == methodName); }
-        public void StopAllCoroutines() { Host.StopCoroutines(this, null); }
 
         public void Invoke(string methodName, float time) { Host.Invoke(this, methodName, time); }
-        public void CancelInvoke() { CancelInvoke(null); }
         public void CancelInvoke(string methodName)
         {
             foreach (var i in Host.s_invokes)
                 if (ReferenceEquals(i.owner, this) && (methodName == null || i.name == methodName)) i.cancelled = true;
         }
-        public bool IsInvoking() { return IsInvoking(null); }
         public bool IsInvoking(string methodName)
         {
             foreach (var i in Host.s_invokes)

@@ -33,7 +33,6 @@ namespace UnityEngine
     {
         internal bool m_done;
         public virtual bool isDone { get { return m_done; } }
-        public virtual float progress { get { return m_done ? 1f : 0.9f; } }
         public bool allowSceneActivation { get; set; } = true;
     }
 }

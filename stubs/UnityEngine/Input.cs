@@ -5,11 +5,10 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-    public enum KeyCode { None = 0, Escape = 27 }
+    public enum KeyCode { Escape = 27 }
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
         public TouchPhase phase { get; set; }
     }
@@ -53,7 +52,7 @@ namespace UnityEngine
             if (s_queue.Count > 0)
             {
                 var e = s_queue.Dequeue();
-                s_touch = new Touch { fingerId = 0, position = e.Value, phase = e.Key };
+                s_touch = new Touch { position = e.Value, phase = e.Key };
                 s_hasTouch = true;
                 s_mouse = new Vector3(e.Value.x, e.Value.y, 0f);
             }

@@ -18,7 +18,6 @@ namespace UnityEngine.Networking
     {
         public UnityWebRequest webRequest { get; internal set; }
         public override bool isDone { get { return webRequest.isDone; } }
-        public override float progress { get { return isDone ? 1f : 0f; } }
     }
 
     public class UnityWebRequest : IDisposable

@@ -36,8 +36,6 @@ namespace UnityEngine
 
         // ---- destroy ----
         public static void Destroy(Object obj) { Host.Destroy(obj, 0f); }
-        public static void Destroy(Object obj, float t) { Host.Destroy(obj, t); }
-        public static void DestroyImmediate(Object obj) { Host.DestroyNow(obj); }
         public static void DontDestroyOnLoad(Object target)
         {
             var go = target as GameObject ?? (target is Component ? ((Component)target).gameObject : null);
@@ -54,7 +52,6 @@ namespace UnityEngine
             return list.ToArray();
         }
         public static Object FindObjectOfType(Type type) { foreach (var o in Find(type)) return o; return null; }
-        public static Object[] FindObjectsOfType(Type type) { return new List<Object>(Find(type)).ToArray(); }
 
         static IEnumerable<Object> Find(Type type)
         {

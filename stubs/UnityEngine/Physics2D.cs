@@ -23,12 +23,6 @@ namespace UnityEngine
         internal override bool Contains(Vector2 l) { return Mathf.Abs(l.x) <= size.x * 0.5f && Mathf.Abs(l.y) <= size.y * 0.5f; }
     }
 
-    public class CircleCollider2D : Collider2D
-    {
-        public float radius = 0.5f;
-        internal override bool Contains(Vector2 l) { return l.x * l.x + l.y * l.y <= radius * radius; }
-    }
-
     public class Rigidbody2D : Component
     {
         public RigidbodySleepMode2D sleepMode = RigidbodySleepMode2D.StartAwake;
@@ -46,8 +40,6 @@ namespace UnityEngine
     public struct RaycastHit2D
     {
         public Collider2D collider { get; internal set; }
-        public Vector2 point { get; internal set; }
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
         public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
     }
 
@@ -58,7 +50,7 @@ namespace UnityEngine
         // Point query: the enabled collider under origin with the smallest world z (then the newest).
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
-            return new RaycastHit2D { collider = OverlapPoint(origin, layerMask), point = origin };
+            return new RaycastHit2D { collider = OverlapPoint(origin, layerMask) };
         }
 
         public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers)
@@ -82,10 +74,6 @@ namespace UnityEngine
 
     public struct LayerMask
     {
-        public int value { get; set; }
-        public static implicit operator int(LayerMask mask) { return mask.value; }
-        public static implicit operator LayerMask(int intVal) { return new LayerMask { value = intVal }; }
-
         public static int NameToLayer(string layerName)
         {
             switch (layerName)

@@ -18,17 +18,12 @@ namespace UnityEngine
         // Host only: the file the prefs are loaded from and saved to; setting it reloads on next access.
         public static string FilePath
         {
-            get { return m_filePath; }
             set { lock (m_lock) { m_filePath = value; m_values = null; } }
         }
 
         public static int GetInt(string key) { return GetInt(key, 0); }
         public static int GetInt(string key, int defaultValue) { object v = Get(key); return v is int ? (int)v : defaultValue; }
         public static void SetInt(string key, int value) { Set(key, value); }
-
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
-        public static float GetFloat(string key, float defaultValue) { object v = Get(key); return v is float ? (float)v : defaultValue; }
-        public static void SetFloat(string key, float value) { Set(key, value); }
 
         public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue) { string v = Get(key) as string; return v ?? defaultValue; }

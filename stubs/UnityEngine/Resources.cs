@@ -28,7 +28,6 @@ namespace UnityEngine
         static readonly string[] s_audio = { ".wav", ".mp3", ".ogg", ".aif", ".aiff" };
 
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
-        public static Object Load(string path) { return Load(path, typeof(Object)); }
         public static Object Load(string path, Type type)
         {
             string file = FindFile(path);

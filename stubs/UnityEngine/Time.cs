@@ -13,7 +13,6 @@ namespace UnityEngine
         public static float unscaledTime { get { return (float)s_unscaledTime; } }
         public static float timeScale { get { return s_timeScale; } set { s_timeScale = value < 0f ? 0f : value; } }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static int frameCount { get { return s_frameCount; } }
 
         internal static void ResetAll()
         {

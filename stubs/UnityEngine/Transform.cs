@@ -17,7 +17,7 @@ namespace UnityEngine
         public Vector3 localPosition { get { return m_pos; } set { m_pos = value; } }
         public Quaternion localRotation { get { return m_rot; } set { m_rot = value; } }
         public Vector3 localScale { get { return m_scale; } set { m_scale = value; } }
-        public Vector3 localEulerAngles { get { return m_rot.eulerAngles; } set { m_rot = Quaternion.Euler(value); } }
+        public Vector3 localEulerAngles { get { return m_rot.eulerAngles; } }
 
         public Vector3 position
         {
@@ -29,12 +29,10 @@ namespace UnityEngine
             get { return m_parent == null ? m_rot : m_parent.rotation * m_rot; }
             set { m_rot = m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value; }
         }
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
+        public Vector3 eulerAngles { get { return rotation.eulerAngles; } }
         public Vector3 lossyScale { get { return m_parent == null ? m_scale : Vector3.Scale(m_parent.lossyScale, m_scale); } }
 
         public Vector3 up { get { return rotation * Vector3.up; } }
-        public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 forward { get { return rotation * Vector3.forward; } }
 
         public Vector3 TransformPoint(Vector3 p)
         {
@@ -52,15 +50,9 @@ namespace UnityEngine
 
         public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
         public void Translate(Vector3 translation, Space relativeTo) { position += relativeTo == Space.World ? translation : TransformDirection(translation); }
-        public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
-        {
-            var q = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self) m_rot = m_rot * q; else rotation = q * rotation;
-        }
 
         // ---- hierarchy ----
         public Transform parent { get { return m_parent; } set { SetParent(value, true); } }
-        public void SetParent(Transform p) { SetParent(p, true); }
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (ReferenceEquals(p, m_parent)) return;
@@ -91,11 +83,6 @@ namespace UnityEngine
                 t = next;
             }
             return t;
-        }
-        public bool IsChildOf(Transform p)
-        {
-            for (var t = this; (object)t != null; t = t.m_parent) if (ReferenceEquals(t, p)) return true;
-            return false;
         }
         public IEnumerator GetEnumerator() { return m_children.ToArray().GetEnumerator(); }
     }

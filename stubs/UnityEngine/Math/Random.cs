@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (not rebuilt): Random (one shared System.Random, seedable).
+// Stand-in for the Unity engine (not rebuilt): Random (one shared System.Random).
 using System;
 
 namespace UnityEngine
@@ -6,8 +6,6 @@ namespace UnityEngine
     public static class Random
     {
         static System.Random m_rng = new System.Random();
-
-        public static void InitState(int seed) { m_rng = new System.Random(seed); }
 
         // 0..1, both ends included.
         public static float value { get { return m_rng.Next(0, 16777217) / 16777216f; } }
