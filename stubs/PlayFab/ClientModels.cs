@@ -5,7 +5,6 @@ namespace PlayFab.ClientModels
 {
 	public class GetTitleDataRequest
 	{
-		public List<string> Keys;
 	}
 
 	public class GetTitleDataResult

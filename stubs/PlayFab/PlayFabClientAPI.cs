@@ -12,14 +12,14 @@ namespace PlayFab
 	{
 		public static void GetTitleData(GetTitleDataRequest request, Action<GetTitleDataResult> resultCallback, Action<PlayFabError> errorCallback)
 		{
-			Debug.Log("PlayFab: GetTitleData" + (request.Keys == null ? string.Empty : " " + string.Join(", ", request.Keys)));
+			Debug.Log("PlayFab: GetTitleData");
 			string path = Path.Combine(AppContext.BaseDirectory, "PlayFab", "TitleData.json");
 			PlayFabAnswers.Queue(() =>
 			{
 				Dictionary<string, string> data;
 				try
 				{
-					data = ReadTitleData(path, request.Keys);
+					data = ReadTitleData(path);
 				}
 				catch (Exception e)
 				{
@@ -33,16 +33,14 @@ namespace PlayFab
 			});
 		}
 
-		// No keys (or an empty list) asks for every key; keys missing from the file are left out.
-		private static Dictionary<string, string> ReadTitleData(string path, List<string> keys)
+		// Every key of the file.
+		private static Dictionary<string, string> ReadTitleData(string path)
 		{
 			Dictionary<string, string> data = new Dictionary<string, string>();
 			using (JsonDocument document = JsonDocument.Parse(File.ReadAllText(path)))
 			{
 				foreach (JsonProperty property in document.RootElement.EnumerateObject())
 				{
-					if (keys != null && keys.Count > 0 && !keys.Contains(property.Name))
-						continue;
 					data[property.Name] = property.Value.ValueKind == JsonValueKind.String ? property.Value.GetString() : property.Value.GetRawText();
 				}
 			}

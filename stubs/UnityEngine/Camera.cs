@@ -3,9 +3,7 @@ namespace UnityEngine
 {
     public class Camera : Behaviour
     {
-        public bool orthographic = true;
         public float orthographicSize = 5f;
-        public float depth;
         public int cullingMask = -1;
 
         public float aspect { get { return Screen.width / (float)Screen.height; } }

@@ -30,13 +30,11 @@ namespace UnityEngine.Networking
         Task m_task;
         CancellationTokenSource m_cts;
         volatile bool m_finished;
-        bool m_aborted;
         string m_error;
         long m_code;
 
         public string url { get; set; }
         public string method { get; set; }
-        public int timeout { get; set; }
         public DownloadHandler downloadHandler { get; set; } = new DownloadHandler();
 
         public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
@@ -56,7 +54,6 @@ namespace UnityEngine.Networking
             if (m_task == null)
             {
                 m_cts = new CancellationTokenSource();
-                if (timeout > 0) m_cts.CancelAfter(TimeSpan.FromSeconds(timeout));
                 m_task = Run(m_cts.Token);
                 lock (s_inFlight) s_inFlight.Add(this);
             }
@@ -84,7 +81,7 @@ namespace UnityEngine.Networking
                     }
                 }
             }
-            catch (OperationCanceledException) { m_code = 0; m_error = m_aborted ? "Request aborted" : "Request timeout"; }
+            catch (OperationCanceledException) { m_code = 0; m_error = "Request aborted"; }
             catch (Exception e) { m_code = 0; m_error = (e.InnerException ?? e).Message; }
             m_finished = true;
         }
@@ -92,7 +89,6 @@ namespace UnityEngine.Networking
         public void Abort()
         {
             if (m_task == null || m_finished) return;
-            m_aborted = true;
             m_cts.Cancel();
         }
 

@@ -26,7 +26,6 @@ namespace UnityEngine
     public class Rigidbody2D : Component
     {
         public RigidbodySleepMode2D sleepMode = RigidbodySleepMode2D.StartAwake;
-        public bool isKinematic;
 
         public Vector2 position
         {
