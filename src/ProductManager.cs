@@ -3,8 +3,9 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Keeps the owned amount of each product in PlayerPrefs and tells the observers of a product
-/// about it. ProductStoreManager, on the same GameObject, hands the store's answers in here.
+/// Keeps the owned amount of each product in memory, only from the store's answers in this run (a
+/// purchase, the purchases restored on connecting), and tells the observers of a product about it.
+/// ProductStoreManager, on the same GameObject, hands the store's answers in here.
 /// </summary>
 public class ProductManager : MonoBehaviour
 {
@@ -12,6 +13,7 @@ public class ProductManager : MonoBehaviour
     public ProductStoreManager m_productStoreManager;
 
     private List<KeyValuePair<IProductEvents, string>> m_observers = new List<KeyValuePair<IProductEvents, string>>();
+    private Dictionary<string, int> m_amounts = new Dictionary<string, int>();
     // The store's cancel answer names no product, so the one being bought is remembered.
     private string m_purchasingName;
 
@@ -45,14 +47,15 @@ public class ProductManager : MonoBehaviour
 
     public ProductInfo GetProductInfo(string name)
     {
-        return new ProductInfo { name = name, amount = PlayerPrefs.GetInt("Product_" + name, 0) };
+        int amount;
+        m_amounts.TryGetValue(name, out amount);
+        return new ProductInfo { name = name, amount = amount };
     }
 
     public void AddPurchase(string storeId)
     {
         string name = Array.Find(m_productStoreManager.m_storeItems, i => i.storeId == storeId).name;
-        PlayerPrefs.SetInt("Product_" + name, GetProductInfo(name).amount + 1);
-        PlayerPrefs.Save();
+        m_amounts[name] = GetProductInfo(name).amount + 1;
         Notify(name, o => o.OnProductUpdated(GetProductInfo(name), E_UpdateReason.Purchased));
     }
 
