@@ -1,17 +1,19 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
 /// <summary>
 /// A power-up's button inside its PowerButtonAnimator. It flies in on pause while the power-up is
 /// owned and hides when play goes on or is lost. A completed click on screen starts the power-up
-/// and shows a free PowerUsedAnimator with its progress until the power-up ends.
+/// and shows a free PowerUsedAnimator, if one is left, with its progress; each use that ends hides
+/// the oldest one still shown.
 /// </summary>
 public class PowerUpButtons : SpriteState
 {
 	public PowerUpManager.PowerUp powerUp;
 
 	private PowerButtonAnimator m_animator;
-	private PowerUsedAnimator m_used;
+	private List<PowerUsedAnimator> m_used = new List<PowerUsedAnimator>();
 
 	void OnEnable()
 	{
@@ -34,8 +36,8 @@ public class PowerUpButtons : SpriteState
 
 	void Update()
 	{
-		if (m_used != null)
-			m_used.SetProgress(PowerUpManager.Instance.FixedPercentToEnd(powerUp));
+		foreach (PowerUsedAnimator used in m_used)
+			used.SetProgress(PowerUpManager.Instance.FixedPercentToEnd(powerUp));
 	}
 
 	public void SetButtonTypeAndSprite(PowerUpManager.PowerUp _powerUp, Sprite released, Sprite clicked)
@@ -54,9 +56,13 @@ public class PowerUpButtons : SpriteState
 
 		GameManager.Instance.PowerUpStart(powerUp);
 
-		m_used = FindObjectsOfType<PowerUsedAnimator>().First(v => !v.IsPowerUpActived());
-		m_used.ActivePowerUp(powerUp, m_released);
-		m_used.ShowAnimation(transform.position);
+		PowerUsedAnimator used = FindObjectsOfType<PowerUsedAnimator>().FirstOrDefault(v => !v.IsPowerUpActived());
+		if (used != null)
+		{
+			used.ActivePowerUp(powerUp, m_released);
+			used.ShowAnimation(transform.position);
+			m_used.Add(used);
+		}
 
 		m_animator.KillAnimationAndHide(true);
 	}
@@ -75,10 +81,10 @@ public class PowerUpButtons : SpriteState
 
 	void OnPowerUpEnded(PowerUpManager.PowerUp endedPowerUp, bool inGameplay)
 	{
-		if (endedPowerUp != powerUp || m_used == null)
+		if (endedPowerUp != powerUp || m_used.Count == 0)
 			return;
 
-		m_used.KillAnimationAndHide();
-		m_used = null;
+		m_used[0].KillAnimationAndHide();
+		m_used.RemoveAt(0);
 	}
 }
