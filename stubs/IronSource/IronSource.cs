@@ -1,4 +1,5 @@
-// Plain stand-in for the IronSource ad SDK (ad service, not rebuilt): ads are always filled unless NoFill is set; answers come through IronSourceEvents.
+// Plain stand-in for the IronSource ad SDK (ad service, not rebuilt): ads are always filled unless NoFill is set; answers come through IronSourceEvents;
+// from showing a video or an interstitial until its closed event, the app gets no touch, as under a full-screen ad.
 using UnityEngine;
 
 public class IronSource
@@ -44,6 +45,7 @@ public class IronSource
 		if (isRewardedVideoAvailable())
 		{
 			Debug.Log("IronSource: showRewardedVideo");
+			Input.s_fullScreenAd = true;
 			IronSourceEvents.QueueRewardedVideoAdOpened();
 			IronSourceEvents.QueueRewardedVideoAdRewarded(new IronSourcePlacement("DefaultRewardedVideo", "Reward", 1));
 			IronSourceEvents.QueueRewardedVideoAdClosed();
@@ -81,6 +83,7 @@ public class IronSource
 		{
 			Debug.Log("IronSource: showInterstitial");
 			m_interstitialReady = false;
+			Input.s_fullScreenAd = true;
 			IronSourceEvents.QueueInterstitialAdOpened();
 			IronSourceEvents.QueueInterstitialAdShowSucceeded();
 			IronSourceEvents.QueueInterstitialAdClosed();

@@ -48,7 +48,7 @@ public class IronSourceEvents : MonoBehaviour
 	internal static void ClearQueue() { s_queue.Clear(); }
 
 	internal static void QueueRewardedVideoAdOpened() { s_queue.Enqueue(() => { if (onRewardedVideoAdOpenedEvent != null) onRewardedVideoAdOpenedEvent(); }); }
-	internal static void QueueRewardedVideoAdClosed() { s_queue.Enqueue(() => { if (onRewardedVideoAdClosedEvent != null) onRewardedVideoAdClosedEvent(); }); }
+	internal static void QueueRewardedVideoAdClosed() { s_queue.Enqueue(() => { Input.s_fullScreenAd = false; if (onRewardedVideoAdClosedEvent != null) onRewardedVideoAdClosedEvent(); }); }
 	internal static void QueueRewardedVideoAvailabilityChanged(bool available) { s_queue.Enqueue(() => { if (onRewardedVideoAvailabilityChangedEvent != null) onRewardedVideoAvailabilityChangedEvent(available); }); }
 	internal static void QueueRewardedVideoAdRewarded(IronSourcePlacement placement) { s_queue.Enqueue(() => { if (onRewardedVideoAdRewardedEvent != null) onRewardedVideoAdRewardedEvent(placement); }); }
 	internal static void QueueRewardedVideoAdShowFailed(IronSourceError error) { s_queue.Enqueue(() => { if (onRewardedVideoAdShowFailedEvent != null) onRewardedVideoAdShowFailedEvent(error); }); }
@@ -58,7 +58,7 @@ public class IronSourceEvents : MonoBehaviour
 	internal static void QueueInterstitialAdShowSucceeded() { s_queue.Enqueue(() => { if (onInterstitialAdShowSucceededEvent != null) onInterstitialAdShowSucceededEvent(); }); }
 	internal static void QueueInterstitialAdShowFailed(IronSourceError error) { s_queue.Enqueue(() => { if (onInterstitialAdShowFailedEvent != null) onInterstitialAdShowFailedEvent(error); }); }
 	internal static void QueueInterstitialAdOpened() { s_queue.Enqueue(() => { if (onInterstitialAdOpenedEvent != null) onInterstitialAdOpenedEvent(); }); }
-	internal static void QueueInterstitialAdClosed() { s_queue.Enqueue(() => { if (onInterstitialAdClosedEvent != null) onInterstitialAdClosedEvent(); }); }
+	internal static void QueueInterstitialAdClosed() { s_queue.Enqueue(() => { Input.s_fullScreenAd = false; if (onInterstitialAdClosedEvent != null) onInterstitialAdClosedEvent(); }); }
 
 	internal static void QueueBannerAdLoaded() { s_queue.Enqueue(() => { if (onBannerAdLoadedEvent != null) onBannerAdLoadedEvent(); }); }
 	internal static void QueueBannerAdLoadFailed(IronSourceError error) { s_queue.Enqueue(() => { if (onBannerAdLoadFailedEvent != null) onBannerAdLoadFailedEvent(error); }); }

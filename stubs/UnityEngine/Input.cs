@@ -23,13 +23,15 @@ namespace UnityEngine
     {
         internal static Touch s_touch;
         internal static bool s_hasTouch, s_escape, s_escapeQueued;
+        // Set by the ad stand-in while a full-screen ad covers the app: no touch reaches the game.
+        internal static bool s_fullScreenAd;
         static Vector3 s_mouse;
         static readonly Queue<KeyValuePair<TouchPhase, Vector2>> s_queue = new Queue<KeyValuePair<TouchPhase, Vector2>>();
 
-        public static int touchCount { get { return s_hasTouch ? 1 : 0; } }
+        public static int touchCount { get { return s_hasTouch && !s_fullScreenAd ? 1 : 0; } }
         public static Touch GetTouch(int index)
         {
-            if (!s_hasTouch || index != 0) throw new ArgumentException("Index out of bounds.");
+            if (touchCount == 0 || index != 0) throw new ArgumentException("Index out of bounds.");
             return s_touch;
         }
         public static Vector3 mousePosition { get { return s_mouse; } }
@@ -69,7 +71,7 @@ namespace UnityEngine
 
         internal static void ResetAll()
         {
-            s_queue.Clear(); s_hasTouch = s_escape = s_escapeQueued = false;
+            s_queue.Clear(); s_hasTouch = s_escape = s_escapeQueued = s_fullScreenAd = false;
             s_touch = default(Touch); s_mouse = Vector3.zero; s_lastQueued = Vector2.zero;
         }
     }
