@@ -4,12 +4,22 @@ using UnityEngine;
 
 /// <summary>
 /// The start: registers the scene builders, loads "Loading" and plays the commands read from
-/// standard input, printing one status line after each.
+/// standard input, printing one status line after each. Arguments set the phone's side:
+/// `notification ID` (launched from that notification), `no-fill` (the ad network has no fill).
 /// </summary>
 public static class Program
 {
-	public static void Main()
+	public static void Main(string[] args)
 	{
+		for (int i = 0; i < args.Length; i++)
+		{
+			if (args[i] == "no-fill")
+				IronSource.NoFill = true;
+			else if (args[i] == "notification" && i + 1 < args.Length)
+				AndroidNotificationManager.LaunchNotificationId = int.Parse(args[++i], CultureInfo.InvariantCulture);
+			else
+				Console.WriteLine("unknown argument: " + args[i]);
+		}
 		Scenes.Register();
 		Host.Start("Loading");
 		string line;

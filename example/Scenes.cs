@@ -13,10 +13,16 @@ public static class Scenes
 {
 	const float Width = 7.44f;                      // world width of every camera (744 px at 100 px a unit)
 	static readonly float Height = Width * 1920f / 1080f;
+	const int SegmentsLayer = 8;                    // the layer CharacterDot asks for
+
+	/// <summary>Settings that point the game's requests at this machine (the tests use their own servers).</summary>
+	public static string CountryUrl = "http://localhost:18081/country";
+	public static string ContainerPath = "GTM/DefaultContainer";
 
 	public static void Register()
 	{
 		Host.RegisterScene("Loading", Loading);
+		Host.RegisterScene("InteractiveAd", () => Obj("InteractiveAd").AddComponent<InteractiveAd>().m_backScene = "Loading");
 		Host.RegisterScene("GameScene", GameScene);
 		Host.RegisterScene("Eula", () => Popup<EulaScreenManager>("Eula", 200f, null, ("EulaClosed", 0.5f, 0.3f)));
 		Host.RegisterScene("About", () => Popup<AboutScreenManager>("About", 300f, "about_about", ("AboutClosed", 0.5f, 0.2f)));
@@ -29,17 +35,21 @@ public static class Scenes
 
 	static void Loading()
 	{
-		GameObject store = Obj("Store");
-		store.AddComponent<IAPAndroidPluginAdapter>();
-		ProductStoreManager storeManager = store.AddComponent<ProductStoreManager>();
-		storeManager.m_storeItems = new[] { new StoreItem { storeId = "remove_ads", name = "Remove Ads" } };
-		store.AddComponent<ProductManager>().m_productStoreManager = storeManager;
-		store.AddComponent<IAPManager>();
+		// The store lives across scenes: Loading again after the promoted ad keeps the first one.
+		if (ProductManager.instance == null)
+		{
+			GameObject store = Obj("Store");
+			store.AddComponent<IAPAndroidPluginAdapter>();
+			ProductStoreManager storeManager = store.AddComponent<ProductStoreManager>();
+			storeManager.m_storeItems = new[] { new StoreItem { storeId = "remove_ads", name = "Remove Ads" } };
+			store.AddComponent<ProductManager>().m_productStoreManager = storeManager;
+			store.AddComponent<IAPManager>();
+		}
 
 		Analytics();
 		GameObject loading = Obj("Loading");
 		UrlCountryChecker country = loading.AddComponent<UrlCountryChecker>();
-		country.m_url = "http://localhost:18081/country";
+		country.m_url = CountryUrl;
 		country.m_allowedCountries = new[] { "US" };
 		LoadingSceneManager manager = loading.AddComponent<LoadingSceneManager>();
 		manager.interactiveAdSceneName = "InteractiveAd";
@@ -54,7 +64,7 @@ public static class Scenes
 
 		GameObject services = Obj("Services");
 		services.AddComponent<RankingCloudAdapter>();
-		services.AddComponent<GoogleTagManagerPlugin>();
+		services.AddComponent<GoogleTagManagerPlugin>().m_containerPath = ContainerPath;
 		services.AddComponent<NetworkChecker>();
 		GameObject micro = Obj("MicroAnalytics");
 		micro.AddComponent<MicroAnalytics>();
@@ -129,11 +139,13 @@ public static class Scenes
 
 		CharacterDot dot = dotObj.AddComponent<CharacterDot>();
 		dot.m_camera = cam;
+		dot.m_segmentsLayer = SegmentsLayer;
 
 		PauseScreen(rig);
 		PowerUpsUI(rig, background);
 		Texts(rig);
 		Obj("DEBUG").AddComponent<DebugMode>();
+		Obj("InteractiveAd").AddComponent<InteractiveAd>();
 	}
 
 	static void Analytics()
@@ -220,6 +232,7 @@ public static class Scenes
 	static void Edge(Transform parent, string name, float x, float width, float height)
 	{
 		GameObject edge = Obj(name, parent, new Vector3(x, 0f, 0.5f));
+		edge.layer = SegmentsLayer;
 		edge.AddComponent<BoxCollider2D>().size = new Vector2(width, height);
 		Quad(edge, "Custom/Texture", new Color(0.2f, 0.1f, 0.3f));
 	}

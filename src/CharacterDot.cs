@@ -2,13 +2,15 @@ using UnityEngine;
 
 /// <summary>
 /// The player's dot. A touch that starts on it starts or resumes the game and makes it follow the
-/// finger; letting go pauses. In gameplay, standing on a segment's collider loses, unless the Fly
-/// or ObstacleDestroy power-up is active.
+/// finger; letting go pauses. In gameplay, standing on a segment's collider (on the segments'
+/// layer) loses, unless the Fly or ObstacleDestroy power-up is active.
 /// </summary>
 public class CharacterDot : SingletonPerScene<CharacterDot>
 {
 	public float m_touchRadius = 0.7f;
 	public Camera m_camera;
+	// The segments' layer: only their colliders are asked for, whatever lies over them.
+	public int m_segmentsLayer = 8;
 
 	public bool Moving { get; private set; }
 	public Vector2 p_explodeVector { get; private set; }
@@ -91,7 +93,7 @@ public class CharacterDot : SingletonPerScene<CharacterDot>
 		if (GameManager.Instance.GameState != E_GameState.Gameplay)
 			return;
 
-		RaycastHit2D hit = Physics2D.Raycast(transform.position, Vector2.zero);
+		RaycastHit2D hit = Physics2D.Raycast(transform.position, Vector2.zero, Mathf.Infinity, 1 << m_segmentsLayer);
 		if (!hit)
 			return;
 

@@ -8,6 +8,7 @@ namespace UnityEngine
         public const float PI = (float)Math.PI;
         public const float Rad2Deg = 180f / PI;
         public static readonly float Epsilon = float.Epsilon;
+        public const float Infinity = float.PositiveInfinity;
 
         public static float Asin(float f) { return (float)Math.Asin(f); }
         public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
