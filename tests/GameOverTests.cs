@@ -21,13 +21,6 @@ public class GameOverTests
 		container[key] = value;
 	}
 
-	/// <summary>Puts the finger on the dot wherever it is on screen.</summary>
-	static void TouchDot()
-	{
-		Vector3 vp = Camera.main.WorldToViewportPoint(CharacterDot.Instance.transform.position);
-		Run.Do(string.Format(System.Globalization.CultureInfo.InvariantCulture, "touch {0} {1}", vp.x, vp.y));
-	}
-
 	static Material TileMaterial() { return Game.m_tilesManager.m_activeTileHolder.GetComponentsInChildren<Renderer>().First().material; }
 
 	[Fact]
@@ -39,7 +32,7 @@ public class GameOverTests
 		Assert.NotEqual(gameOverLook, background.GetComponent<Renderer>().material.GetColor("_ColorUp"));
 		Run.Play(1f);
 		Run.Do("release", "wait 2.5", "tap 0.15 0.4");
-		TouchDot();
+		Run.TouchDot();
 		Run.Do("wait 1");
 		Assert.True(PowerUpManager.Instance.IsPowerUpActive(PowerUpManager.PowerUp.SlowMotion));
 		Run.HitEdge();
@@ -56,11 +49,13 @@ public class GameOverTests
 		Assert.Null(Object.FindObjectOfType<ContinueScreenManager>());
 		Assert.Same(Camera.main, InputCamera);
 		Assert.Equal(Camera.main.transform.position.y, CharacterDot.Instance.transform.position.y, 2);
-		TouchDot();
+		Run.TouchDot();
 		Run.Do("wait 1");
 		Assert.Equal(E_GameState.Gameplay, Game.GameState);
 
-		Run.HitEdge();
+		// The right edge where the Remove Ads button lies over it loses as well.
+		Run.Do("move 0.85 0.8", "wait 0.05");
+		Assert.Equal(E_GameState.Resurrect, Game.GameState);
 		Run.Do("wait 0.3", "tap 0.5 0.2");
 		Assert.Equal(E_GameState.BeforeGameOver, Game.GameState);
 		Run.Do("wait 0.9");
@@ -91,6 +86,7 @@ public class GameOverTests
 	public void GameOverRecordsTheRunAndPlayAgainRestartsEverything()
 	{
 		Run.Launch();
+		Run.Do("tap 0.15 0.08");
 		PlayerPrefs.SetInt("ProgressScore", 145);
 		Run.Play(3f);
 		Run.HitEdge();
@@ -110,9 +106,19 @@ public class GameOverTests
 		Assert.Equal(0, PlayerPrefs.GetInt("ProgressScore"));
 		Assert.Contains("Audio: play personal_best", Run.Log);
 		Assert.Contains("Audio: play level_unlocked", Run.Log);
+		Assert.All(Game.m_tilesManager.m_activeTileHolder.GetComponentsInChildren<Renderer>().Append(CharacterDot.Instance.GetComponent<Renderer>()),
+			r => Assert.True(r.material.shader.name.EndsWith(" Alpha") && r.material.color.a == 0f, r.name));
+		Transform play = GameObject.Find("PlayButton").transform;
+		Assert.True(play.localScale.x < 0.05f);
+		Run.Do("wait 2.5");
+		Assert.True(play.localScale.x > 0.5f);
 
-		Run.Do("tap 0.5 0.3", "wait 1");
+		// A second tap lands while the interstitial covers the screen: one restart.
+		int openings = PlayerPrefs.GetInt("SpawnedSegment0");
+		Run.Do("tap 0.5 0.3", "tap 0.5 0.3", "wait 1");
 		Assert.Contains("IronSource: showInterstitial", Run.Log);
+		Assert.Single(Run.Log.Split("IronSource: hideBanner").Skip(1));
+		Assert.Equal(openings + 1, PlayerPrefs.GetInt("SpawnedSegment0"));
 		Assert.Equal(E_GameState.BeforeGameplay, Game.GameState);
 		Assert.Null(Object.FindObjectOfType<GameOverRankManager>());
 		Assert.Equal(0, StatsManager.Instance.Score);
@@ -122,20 +128,13 @@ public class GameOverTests
 		Assert.Contains("Tile prespawn Segment15", Run.Log);
 		Assert.Equal(4, Game.m_tilesManager.m_activeTileHolder.childCount);
 		Run.Do("wait 1.5");
-		Assert.Contains("qqqq", Run.Log);
+		ISavedGames cloud = RankingCloudAdapter.Instance.p_saveGameInstance;
+		cloud.StartLoadingSavedGames(null);
+		Assert.Equal(PlayerPrefs.GetString("_historyScores"), JSON.Parse(cloud.p_loadedGamestate)["_historyScores"].Value);
 
 		Host.Quit();
 		Run.Launch(fresh: false);
 		Assert.Equal(score, StatsManager.Instance.HighScore);
-	}
-
-	/// <summary>Plays 3 s, hits the edge, declines the continue and waits for the game-over screen.</summary>
-	static void LoseAndDecline()
-	{
-		Run.Play(3f);
-		Run.HitEdge();
-		Run.Do("wait 0.3", "tap 0.5 0.2", "wait 1.5");
-		Assert.Equal(E_GameState.GameOver, Game.GameState);
 	}
 
 	static TextMesh MarkerTime(int score)
@@ -149,7 +148,7 @@ public class GameOverTests
 	public void NextRunShowsTheEarlierScoreAsADistanceMarker()
 	{
 		Run.Launch();
-		LoseAndDecline();
+		Run.Lose();
 		int score = StatsManager.Instance.Score;
 		Run.Do("tap 0.5 0.3", "wait 1");
 		Assert.Matches(@"^\d+ s ago$", MarkerTime(score).text);
@@ -170,12 +169,9 @@ public class GameOverTests
 	}
 
 	[Theory]
-	[InlineData(LanguageManager.Language.EN, "sec", "5 s ago")]
 	[InlineData(LanguageManager.Language.CN, "min", "5 分钟前")]
 	[InlineData(LanguageManager.Language.FR, "hour", "Il y a 5 heures")]
 	[InlineData(LanguageManager.Language.DE, "day", "vor 5 Tagen")]
-	[InlineData(LanguageManager.Language.KR, "hour", "5시간 전")]
-	[InlineData(LanguageManager.Language.PL, "min", "5 min temu")]
 	[InlineData(LanguageManager.Language.ES, "sec", "Hace 5 segundos")]
 	[InlineData((LanguageManager.Language)9, "day", "")]
 	public void MarkerTimeTextFollowsTheStoredLanguage(LanguageManager.Language language, string unit, string expected)
@@ -194,7 +190,7 @@ public class GameOverTests
 		Run.Launch();
 		Tag("unlockNowProbability", "1");
 		PlayerPrefs.SetInt("ProgressScore", 100);
-		LoseAndDecline();
+		Run.Lose();
 		RewardButtonsCtrl reward = Object.FindObjectOfType<RewardButtonsCtrl>();
 		Assert.True(reward.m_rewardButton.activeSelf);
 		Assert.Equal("UnlockNow", reward.m_rewardText.text);

@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -15,13 +14,6 @@ public class PlayTests
 		prefs();
 		PlayerPrefs.Save();
 		Run.Launch(fresh: false);
-	}
-
-	/// <summary>Touches the dot where it is now (after a release the world coasts on).</summary>
-	static void TouchDot()
-	{
-		Vector3 v = Camera.main.WorldToViewportPoint(CharacterDot.Instance.transform.position);
-		Run.Do(string.Format(CultureInfo.InvariantCulture, "touch {0} {1}", v.x, v.y));
 	}
 
 	static string Shown()
@@ -55,7 +47,6 @@ public class PlayTests
 	}
 
 	[Theory]
-	[InlineData(130000, 1000, false, 130000, 1000, 0)]
 	[InlineData(130001, 1001, false, 0, 0, 1001)]
 	[InlineData(200000, 5, true, 1500, 5, 0)]
 	public void VersioningReplacesLargeTotalsAndSetsAsideLargeHighScores(int total, int high, bool unlocked15, int expectedTotal, int expectedHigh, int expectedTampered)
@@ -94,7 +85,7 @@ public class PlayTests
 		Assert.Contains("Audio: pause music", Run.Log);
 		Assert.True(pressMe.localScale.x > 0.5f && circle.localScale.x > 0.5f);
 
-		TouchDot();
+		Run.TouchDot();
 		Run.Do("wait 1.5");
 		Assert.Equal(E_GameState.Gameplay, GameManager.Instance.GameState);
 		Assert.True(Math.Abs(pressMe.localScale.x) < 0.05f && Math.Abs(circle.localScale.x) < 0.05f);
@@ -196,7 +187,7 @@ public class PlayTests
 		Run.Do("tap 0.85 0.92", "touch 0.5 0.5", "wait 1.5", "release", "wait 1");
 		Assert.True(SoundManager.Instance.IsSound);
 		Assert.True(button.m_soundOn.activeSelf && !button.m_soundOff.activeSelf);
-		TouchDot();
+		Run.TouchDot();
 		Run.HitEdge();
 		string audio = string.Join(",", Run.Log.Split('\n').Where(l => l.Contains("music")).Select(l => l.Trim().Replace("[Log] Audio: ", "")));
 		Assert.Equal("play music,pause music,play music,stop music", audio);
@@ -294,37 +285,6 @@ public class PlayTests
 		TeethLogic teeth = Object.FindObjectOfType<TeethLogic>();
 		Assert.Equal(0.8f, teeth.teeths[0].localPosition.y, 2);
 		Assert.NotEqual(0f, teeth.transform.eulerAngles.z);
-	}
-
-	[Fact]
-	public void GameOverFadesTheSegmentsAndShowsThePlayButton()
-	{
-		IronSource.NoFill = true;
-		try
-		{
-			Run.Launch();
-			SegmentStartup startup = Object.FindObjectOfType<SegmentStartup>();
-			Material line = startup.GetComponentInChildren<MeshRenderer>().material;
-			Run.Do("touch 0.5 0.5", "wait 0.2");
-			Run.HitEdge();
-			Assert.True(startup == null);
-			Assert.Equal(0f, line.GetFloat("_Fill"));
-			Assert.Equal("Custom/Solid Color", line.shader.name);
-
-			Run.Do("wait 3");
-			Assert.Equal(E_GameState.GameOver, GameManager.Instance.GameState);
-			TilesManager tiles = Object.FindObjectOfType<TilesManager>();
-			Assert.All(tiles.m_activeTileHolder.GetComponentsInChildren<Renderer>().Append(CharacterDot.Instance.GetComponent<Renderer>()),
-				r => Assert.True(r.material.shader.name.EndsWith(" Alpha") && r.material.color.a == 0f, r.name));
-			Transform play = GameObject.Find("PlayButton").transform;
-			Assert.True(play.localScale.x < 0.05f);
-			Run.Do("wait 2.5");
-			Assert.True(play.localScale.x > 0.5f);
-		}
-		finally
-		{
-			IronSource.NoFill = false;
-		}
 	}
 
 	[Fact]

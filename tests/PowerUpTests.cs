@@ -17,8 +17,8 @@ public class PowerUpTests
 	/// <summary>Touches the dot where it is now (the camera slides on a little after a pause).</summary>
 	static void Resume()
 	{
-		Vector3 v = Camera.main.WorldToViewportPoint(CharacterDot.Instance.transform.position);
-		Run.Do(string.Format(CultureInfo.InvariantCulture, "touch {0} {1}", v.x, v.y), "wait 0.1");
+		Run.TouchDot();
+		Run.Do("wait 0.1");
 		Assert.Equal(E_GameState.Gameplay, GameManager.Instance.GameState);
 	}
 
@@ -30,14 +30,18 @@ public class PowerUpTests
 		Assert.True(button.IsOnScreen());
 		Assert.InRange(spot.x, x - 0.03f, x + 0.03f);
 		Assert.InRange(spot.y, y - 0.03f, y + 0.03f);
-		Assert.Equal(1, Manager.GetAvailableAmount(powerUp));
+		int amount = Manager.GetAvailableAmount(powerUp);
+		PowerUsedAnimator[] shown = Indicators(powerUp);
 
 		Run.Do(string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", x, y));
 		Assert.True(Manager.IsPowerUpActive(powerUp));
-		Assert.Equal(0, Manager.GetAvailableAmount(powerUp));
-		PowerUsedAnimator used = Object.FindObjectsOfType<PowerUsedAnimator>().Single(u => u.IsPowerUpActived());
-		Assert.Equal(powerUp, used.GetPowerUp());
-		return used;
+		Assert.Equal(amount - 1, Manager.GetAvailableAmount(powerUp));
+		return Indicators(powerUp).Except(shown).SingleOrDefault();
+	}
+
+	static PowerUsedAnimator[] Indicators(PowerUp powerUp)
+	{
+		return Object.FindObjectsOfType<PowerUsedAnimator>().Where(u => u.IsPowerUpActived() && u.GetPowerUp() == powerUp).ToArray();
 	}
 
 	/// <summary>Runs frames while the condition holds, at most 10 s.</summary>
@@ -50,9 +54,11 @@ public class PowerUpTests
 	static PowerUpEffect Effect { get { return Object.FindObjectOfType<PowerUpEffect>(); } }
 
 	[Fact]
-	public void FlyButtonLetsTheDotCrossEdgesUntilItEnds()
+	public void FlyButtonLetsTheDotCrossEdgesUntilItEndsEachUseWithItsIndicator()
 	{
 		Run.Launch();
+		Host.Quit();
+		Run.Launch(fresh: false);  // two of each
 		PlayThenPause();
 		PowerUsedAnimator used = TapButton(PowerUp.Fly, 0.15f, 0.6f);
 		Assert.True(Effect.flySpr.gameObject.activeSelf);
@@ -62,10 +68,23 @@ public class PowerUpTests
 		Run.Do("wait 1");
 		Assert.Equal(E_GameState.Gameplay, GameManager.Instance.GameState);
 
-		Run.Do("move 0.5 0.5", "wait 4.5");
-		Assert.False(Manager.IsPowerUpActive(PowerUp.Fly));
-		Assert.False(used.IsPowerUpActived());
+		// Fly again while the first runs, then ObstacleDestroy: the three indicators are taken.
+		Run.Do("move 0.5 0.5", "release", "wait 1.5");
+		PowerUsedAnimator second = TapButton(PowerUp.Fly, 0.15f, 0.6f);
+		Assert.Equal(new[] { used, second }, Indicators(PowerUp.Fly).OrderBy(u => u == second));
+		TapButton(PowerUp.ObstacleDestroy, 0.15f, 0.5f);
+		Resume();
+		Run.Do("release", "wait 1.5");
+		Assert.Null(TapButton(PowerUp.SlowMotion, 0.15f, 0.4f));
+		Assert.DoesNotContain("Exception", Run.Log);
+
+		Resume();
+		Run.Do("move 0.5 0.5");
+		FramesWhile(() => Manager.IsPowerUpActive(PowerUp.Fly));
+		Assert.Empty(Indicators(PowerUp.Fly));
 		Assert.False(Effect.flySpr.gameObject.activeSelf);
+		FramesWhile(() => Manager.IsAnyPowerUpActived());
+		Assert.DoesNotContain(Object.FindObjectsOfType<PowerUsedAnimator>(), u => u.IsPowerUpActived());
 
 		// None left: the Fly button stays away on the next pause, the others come.
 		Run.Do("release", "wait 1.5");

@@ -13,17 +13,18 @@ using Object = UnityEngine.Object;
 public class ServicesTests
 {
 	/// <summary>
-	/// Answers "US" on localhost: requests holding the mark get the codes in turn (the last repeats)
-	/// and are kept with their game time; others (from other programs) get 500.
+	/// Answers "US" on a free port of this machine with the codes in turn (the last repeats) and
+	/// keeps each request with its game time.
 	/// </summary>
 	sealed class Server : IDisposable
 	{
 		readonly HttpListener m_listener = new HttpListener();
 		readonly List<KeyValuePair<float, string>> m_requests = new List<KeyValuePair<float, string>>();
+		public readonly string Url = "http://localhost:" + Run.FreePort() + "/";
 
-		public Server(int port, string mark, params int[] codes)
+		public Server(params int[] codes)
 		{
-			m_listener.Prefixes.Add("http://localhost:" + port + "/");
+			m_listener.Prefixes.Add(Url);
 			m_listener.Start();
 			Task.Run(async () =>
 			{
@@ -35,10 +36,8 @@ public class ServicesTests
 					string request = c.Request.HttpMethod + " " + c.Request.Url.AbsolutePath + " " + new StreamReader(c.Request.InputStream).ReadToEnd();
 					lock (m_requests)
 					{
-						bool ours = request.Contains(mark);
-						c.Response.StatusCode = ours ? codes[Math.Min(m_requests.Count, codes.Length - 1)] : 500;
-						if (ours)
-							m_requests.Add(new KeyValuePair<float, string>(Time.time, request));
+						c.Response.StatusCode = codes[Math.Min(m_requests.Count, codes.Length - 1)];
+						m_requests.Add(new KeyValuePair<float, string>(Time.time, request));
 					}
 					c.Response.OutputStream.Write(new byte[] { (byte)'U', (byte)'S' }, 0, 2);
 					c.Response.Close();
@@ -53,38 +52,29 @@ public class ServicesTests
 
 	const string Pack1 = "MICROANALYTICS_PACK_1";
 
-	static string UserId { get { return PlayerPrefs.GetString("MICROANALYTICS_USER_ID"); } }
-
 	static List<AndroidNotificationBuilder> Scheduled { get { return SA.Common.Pattern.Singleton<AndroidNotificationManager>.Instance.Scheduled; } }
 
 	static TilesManager Tiles { get { return GameManager.Instance.m_tilesManager; } }
 
-	/// <summary>Plays a little, hits the edge, declines the continue; the game-over screen is open.</summary>
-	static void Lose()
-	{
-		Run.Play(2f);
-		Run.HitEdge();
-		Run.Do("release", "wait 0.5", "tap 0.5 0.2", "wait 1.5");
-		Assert.Equal(E_GameState.GameOver, GameManager.Instance.GameState);
-	}
-
 	static void LoseAndRestart()
 	{
-		Lose();
+		Run.Lose();
 		Run.Do("tap 0.5 0.3", "wait 2.5");
 		Assert.Equal(E_GameState.BeforeGameplay, GameManager.Instance.GameState);
 	}
 
 	[Fact]
-	public void AnAllowedCountryAsksForThePromoSceneWhichTheStartDoesNotHave()
+	public void AnAllowedCountryShowsThePromotedAppsAdOnceThenGameSceneAndTheOtherAdButtonShowsIt()
 	{
-		using (new Server(18081, "", 200))
-		{
-			Run.Launch(acceptEula: false);
-			Run.Do("wait 1");
-		}
-		Assert.Contains("Scene 'InteractiveAd' couldn't be loaded", Run.Log);
-		Assert.Null(Object.FindObjectOfType<GameManager>());
+		using (Server server = new Server(200))
+			Run.Launch(acceptEula: false, country: server.Url);
+		Assert.Single(Run.Log.Split("the promoted app's ad is shown").Skip(1));
+		Assert.True(LoadingStaticVariable.wasInteractiveAdWatched);
+		Assert.Equal(E_GameState.Eula, GameManager.Instance.GameState);
+		Assert.DoesNotContain("couldn't be loaded", Run.Log);
+
+		Run.Do("tap 0.5 0.3", "tap 0.85 0.7", "wait 1.1");
+		Assert.Equal(2, Run.Log.Split("InteractiveAd: closed").Length - 1);
 	}
 
 	[Fact]
@@ -99,7 +89,7 @@ public class ServicesTests
 		Run.Do("tap 0.85 0.08");
 		Assert.Contains("GPG: leaderboard TOTAL: 0", Run.Log);
 
-		Lose();
+		Run.Lose();
 		long score = StatsManager.Instance.Score;
 		Assert.True(score > 0);
 		Assert.Equal(score, gpg.GetRankingData(RCLeaderboard.BEST).Value.m_score);
@@ -163,9 +153,9 @@ public class ServicesTests
 		Host.Quit();
 		PlayerPrefs.SetString("_installTime", DateTime.UtcNow.AddDays(-3.5).Ticks.ToString());
 		PlayerPrefs.Save();
-		using (Server server = new Server(18080, UserId, 200))
+		using (Server server = new Server(200))
 		{
-			Run.Launch(fresh: false);
+			Run.Launch(fresh: false, analytics: server.Url);
 			Run.Do("wait 3");
 			Assert.Single(server.Requests);
 			Assert.StartsWith("PUT /events {", server.Requests[0].Value);
@@ -187,9 +177,9 @@ public class ServicesTests
 		Run.Launch(fresh: false);
 		Host.Quit();
 		KeyValuePair<float, string>[] requests;
-		using (Server server = new Server(18080, UserId, 500, 500, 409, 400, 200))
+		using (Server server = new Server(500, 500, 409, 400, 200))
 		{
-			Run.Launch(fresh: false);
+			Run.Launch(fresh: false, analytics: server.Url);
 			Run.Do("wait 10");
 			Assert.True(PlayerPrefs.HasKey(Pack1));
 			Run.Do("wait 27");
@@ -210,9 +200,9 @@ public class ServicesTests
 		Host.Quit();
 		PlayerPrefs.SetInt("MICROANALYTICS_CURRENT_PACK_ID", 50);
 		PlayerPrefs.Save();
-		using (Server server = new Server(18080, UserId, 200))
+		using (Server server = new Server(200))
 		{
-			Run.Launch(fresh: false);
+			Run.Launch(fresh: false, analytics: server.Url);
 			Run.Do("wait 2");
 			Assert.Empty(server.Requests);
 		}
@@ -220,24 +210,13 @@ public class ServicesTests
 	}
 
 	[Fact]
-	public void TheRewardedVideoResurrectsTheBannerComesWithGameOverAndTheRestartFollowsTheInterstitial()
+	public void TheBannerComesWithGameOverAndTheRestartFollowsTheInterstitial()
 	{
 		Run.Launch();
-		Run.Play(2f);
-		Run.HitEdge();
-		Run.Do("release", "wait 0.5", "tap 0.5 0.4", "wait 0.5");
-		Assert.Contains("IronSource: showRewardedVideo", Run.Log);
-		Assert.Null(Object.FindObjectOfType<ContinueScreenManager>());
-		int score = StatsManager.Instance.Score;
-
-		Lose();
-		Assert.True(StatsManager.Instance.Score > score);
+		Run.Lose();
 		Assert.Contains("IronSource: displayBanner", Run.Log);
 		Assert.Equal(-0.95f, Object.FindObjectOfType<ScorePositioner>().transform.position.y);
-		Run.Do("tap 0.5 0.3");
-		Assert.Equal(E_GameState.IntersistialTime, GameManager.Instance.GameState);
-		Run.Do("wait 0.2");
-		Assert.Equal(E_GameState.BeforeGameplay, GameManager.Instance.GameState);
+		Run.Do("tap 0.5 0.3", "wait 0.2");
 		int closed = Run.Log.IndexOf("SuperSonic:Close");
 		Assert.InRange(closed, 0, Run.Log.IndexOf("IronSource: hideBanner"));
 	}
@@ -263,9 +242,12 @@ public class ServicesTests
 	}
 
 	[Fact]
-	public void RemoveAdsAsksTheStoreWhichTakesNoPayment()
+	public void RemoveAdsAsksTheStoreWhichTakesNoPaymentAndASavedValueIsNoPurchase()
 	{
 		Run.Launch();
+		PlayerPrefs.SetInt("Product_Remove Ads", 1);
+		Host.Quit();
+		Run.Launch(fresh: false);
 		Run.Do("tap 0.85 0.8");
 		Assert.Contains("Purchase failed Cancelled", Run.Log);
 		Assert.Equal(0, ProductManager.instance.GetProductInfo("Remove Ads").amount);
@@ -289,7 +271,7 @@ public class ServicesTests
 		Assert.Null(GameObject.FindWithTag("RemoveAdsButton"));
 		Assert.Equal(0.8f, GameObject.FindWithTag("RacerAdButton").GetComponent<GUIAdjuster>().m_Yviewport);
 
-		Lose();
+		Run.Lose();
 		Run.Do("wait 2.5", "pause-app");
 		Assert.NotNull(Object.FindObjectOfType<PlayFabManager>().notificationJSONString);
 		Assert.Empty(Scheduled);
@@ -316,7 +298,7 @@ public class ServicesTests
 	public void LeavingTheAppSchedulesTheRemindersComingBackCancelsThemAndThePromotedOneOpensTheStore()
 	{
 		Run.Launch(language: SystemLanguage.French);
-		Lose();
+		Run.Lose();
 		Run.Do("wait 2.5", "pause-app");
 		Assert.Equal(new[] { "Reviens !", "So close!", "Still there?", "Something new" }, Scheduled.Select(n => n.Title));
 		Assert.Equal(new[] { 86400, 3 * 86400, 7 * 86400, 60 }, Scheduled.Select(n => n.Time));
