@@ -247,10 +247,7 @@ public class GameOverTests
 		PlayerPrefs.SetString("_installTime", Ago(7200).ToString());
 		PlayerPrefs.SetInt("ProgressScore", 145);
 		Tag("victoryRewardType", "1");
-		Run.Play(3f);
-		Run.HitEdge();
-		Run.Do("wait 0.3", "tap 0.5 0.2", "wait 1.5");
-		Assert.Equal(E_GameState.RateMe, Game.GameState);
+		Run.Lose(E_GameState.RateMe);
 		Assert.NotNull(Object.FindObjectOfType<RateMeScreenManager>());
 		Assert.Equal(1, PlayerPrefs.GetInt("_ratedShowTimes"));
 

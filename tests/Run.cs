@@ -107,11 +107,11 @@ public static class Run
 	}
 
 	/// <summary>Plays 3 s, hits the edge, declines the continue and waits for the game-over screen.</summary>
-	public static void Lose()
+	public static void Lose(E_GameState then = E_GameState.GameOver)
 	{
 		Play(3f);
 		HitEdge();
 		Do("wait 0.3", "tap 0.5 0.2", "wait 1.5");
-		Assert.Equal(E_GameState.GameOver, GameManager.Instance.GameState);
+		Assert.Equal(then, GameManager.Instance.GameState);
 	}
 }
