@@ -75,6 +75,7 @@ public class PowerUpTests
 		TapButton(PowerUp.ObstacleDestroy, 0.15f, 0.5f);
 		Resume();
 		Run.Do("release", "wait 1.5");
+		// A fourth use with three running starts without an indicator.
 		Assert.Null(TapButton(PowerUp.SlowMotion, 0.15f, 0.4f));
 		Assert.DoesNotContain("Exception", Run.Log);
 
