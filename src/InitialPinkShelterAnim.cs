@@ -18,7 +18,8 @@ public class InitialPinkShelterAnim : MonoBehaviour
         minY = GetComponent<Renderer>().material.GetFloat("_MinY");
         maxY = GetComponent<Renderer>().material.GetFloat("_MaxY");
 
-        // Collapses the visible range to nothing before the animation starts.
+        // Collapses the visible range to nothing and starts the animation over.
+        m_t = 0f;
         GetComponent<Renderer>().material.SetFloat("_MaxY", minY);
         GetComponent<Renderer>().material.SetFloat("_ShowLine", 0f);
     }
@@ -26,7 +27,6 @@ public class InitialPinkShelterAnim : MonoBehaviour
 
     void Update()
     {
-        // m_t is never reset, so re-enabling the component jumps straight to the finished state.
         if (m_t <= 1f)
         {
             m_t += Time.deltaTime / m_animDuration;

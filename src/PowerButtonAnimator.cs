@@ -35,9 +35,10 @@ public class PowerButtonAnimator : MonoBehaviour
 
 	public void StartAnimation(float delay)
 	{
-		// Kills running tweens and any hidden pose first, so restarting mid-flight always begins
-		// from the parked pose.
+		// Kills running tweens, a pending start and any hidden pose first, so restarting mid-flight
+		// always begins from the parked pose.
 		KillAnimation();
+		if (IsInvoking("DoAnimation")) CancelInvoke("DoAnimation");
 		Hide();
 		Invoke("DoAnimation", delay);
 	}

@@ -33,6 +33,12 @@ public class PowerUpEffect : MonoBehaviour
 		maskBgSpr.gameObject.SetActive(false);
 	}
 
+	private void OnDestroy()
+	{
+		GameManager.OnPowerUpEnded -= OnPowerUpEnded;
+		GameManager.OnPowerUpStart -= OnPowerUpStarted;
+	}
+
 	private void OnPowerUpStarted(PowerUpManager.PowerUp powerUp)
 	{
 		if (powerUp == PowerUpManager.PowerUp.Fly)
@@ -70,6 +76,8 @@ public class PowerUpEffect : MonoBehaviour
 		backgroundScript.SwitchSlowMotion(false);
 		backgroundScript.PatternScale = initialPatternScale;
 		teethLogic.gameObject.SetActive(false);
+		// Fly's exit flash is cut short here while the background is white, so it is switched back.
+		if (powerUp == PowerUpManager.PowerUp.Fly && inGameplay) backgroundScript.SwitchToNormalBG();
 
 		effectCor = null;
 		colorCor = null;
@@ -161,7 +169,7 @@ public class PowerUpEffect : MonoBehaviour
 	private IEnumerator FlyEndCor()
 	{
 		// The exit flash begins 0.5 s before the end, and the fixed 0.4 s steps after it outlast
-		// the timer, so the end handler may stop it first.
+		// the timer, so the end handler stops it first and switches the background back itself.
 		while (PowerUpManager.Instance.TimeToEnd(PowerUpManager.PowerUp.Fly) > 0.5f)
 		{
 			yield return 0;

@@ -15,6 +15,8 @@ public class RewardLogic
 
     ParameterCustomizer m_paramCustomizer;
     float m_progressPercent = -1f;
+    // One generator for both draws: time-seeded ones made in the same tick give the same value.
+    static System.Random m_random = new System.Random();
 
     public RewardLogic()
     {
@@ -54,7 +56,7 @@ public class RewardLogic
     {
         // A fresh random draw per call, so repeated calls can give different rewards for the same
         // progress.
-        float random = Convert.ToSingle(new System.Random().NextDouble());
+        float random = Convert.ToSingle(m_random.NextDouble());
 
         return
             m_paramCustomizer.p_unlockNowProbability > random
@@ -67,7 +69,7 @@ public class RewardLogic
 
     bool FastForwardCondition()
     {
-        float random = Convert.ToSingle(new System.Random().NextDouble());
+        float random = Convert.ToSingle(m_random.NextDouble());
         Debug.Log("Random " + random);
 
         return

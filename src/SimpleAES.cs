@@ -64,10 +64,8 @@ public class SimpleAES
     /// <returns>Encrypted string</returns>
     public string Encrypt (string unencrypted)
     {
+        // AES output goes without the prefix, which marks the older RC2 strings that Decrypt still reads.
         string ret = Convert.ToBase64String (Encrypt (encoder.GetBytes (unencrypted)));
-        if (!serverEnc) {
-            ret = NEW_ENCRYPTION_PREFIX + ret;
-        }
         return ret;
     }
 
@@ -117,7 +115,7 @@ public class SimpleAES
     /// <returns>Encrypted bytes</returns>
     public byte[] Encrypt (byte[] buffer)
     {
-        encryptor  = rc2crypto.CreateEncryptor(keyUsa, vectorUsa);
+        encryptor  = rm.CreateEncryptor(key, vector);
 
         byte[] returndata=null;
         try {

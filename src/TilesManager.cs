@@ -29,6 +29,8 @@ public class TilesManager : TilesUnlocker
     List<Tile> m_spawnedTiles = new List<Tile>();
     Tile m_topTile, m_bottomTile;
     int m_tilesSpawnedNow;
+    // One generator for every roll: time-seeded ones made in the same frame repeat the same value.
+    static System.Random m_random = new System.Random();
 
     InputManager m_inputManager;
 
@@ -476,7 +478,7 @@ public class TilesManager : TilesUnlocker
     /// </summary>
     void SpawnRandomTile()
     {
-        float r = Convert.ToSingle(new System.Random().NextDouble());
+        float r = Convert.ToSingle(m_random.NextDouble());
         E_TileId id;
 
         var defList = new List<TileMap>();
@@ -506,6 +508,9 @@ public class TilesManager : TilesUnlocker
                 }
             }
         }
+
+        // With no rest left, the roll is scaled onto the weights so it always lands on one of them.
+        if (restList.Count == 0) r *= probSum;
 
         // When m_allTiles holds exactly two entries, index 1 is always chosen, skipping the
         // weighted roll.
@@ -556,7 +561,7 @@ public class TilesManager : TilesUnlocker
         {
             // Mirroring has a 50% chance and is allowed only after more than one segment is
             // counted, so the opening stays unmirrored.
-            SpawnTile(id, Convert.ToSingle(new System.Random().NextDouble()) >= 0.5f && m_tilesSpawnedNow > 1);
+            SpawnTile(id, Convert.ToSingle(m_random.NextDouble()) >= 0.5f && m_tilesSpawnedNow > 1);
         }
     }
 

@@ -74,6 +74,8 @@ public class TweenShowCircle : TweenBase, ITweenEvent {
         {
             transform.localScale = Vector3.one * m_startScale;
             yield return new WaitForSeconds(delay);
+            // The call that hid it may have been stopped with the object, so it is shown here too.
+            r.enabled = true;
         }
 
         show_circle();

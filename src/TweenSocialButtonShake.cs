@@ -15,7 +15,7 @@ public class TweenSocialButtonShake : MonoBehaviour {
 
 	private void TweenAnimationLoop()
 	{
-		DOTween.Sequence().SetLoops(-1)
+		DOTween.Sequence().SetId("Shake" + GetInstanceID()).SetLoops(-1)
 			.Append(transform.DOLocalRotate(new Vector3(0, 0, m_angle), motion_speed).SetEase(Ease.Linear)
 			        										.SetRelative(false))
 			
@@ -38,5 +38,11 @@ public class TweenSocialButtonShake : MonoBehaviour {
 	public void OnEnable()
 	{
 		Invoke("TweenAnimationLoop", start_delay);
+	}
+
+	public void OnDisable()
+	{
+		CancelInvoke("TweenAnimationLoop");
+		DOTween.Kill("Shake" + GetInstanceID());
 	}
 }

@@ -7,7 +7,7 @@ using System.Xml;
 [XmlRoot("translations")]
 public class XmlContent
 {
-	[XmlArrayItem("text")]
+	[XmlElement("text")]
 	 public List<Translation> texts {get;set;}
 
 	 /// <summary>

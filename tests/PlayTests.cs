@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -147,6 +149,12 @@ public class PlayTests
 		int[] after = new[] { "Segment1", "Segment2", "Segment3" }.Select(b => PlayerPrefs.GetInt("Spawned" + b)).ToArray();
 		Assert.Equal(before[0], after[0]);
 		Assert.True(after[1] > before[1] && after[2] > before[2]);
+
+		// Weights for every eligible segment: a roll past their sum still lands on one of them.
+		tiles.m_lastestTilesProb = new[] { 0.1f, 0.1f };
+		Run.Play(8f);
+		Assert.True(new[] { "Segment1", "Segment2", "Segment3" }.Sum(b => PlayerPrefs.GetInt("Spawned" + b)) > after.Sum() + 2);
+		Assert.DoesNotContain("Exception", Run.Log);
 	}
 
 	[Fact]
@@ -234,9 +242,17 @@ public class PlayTests
 		StatsManager.Instance.HighScore = 42;
 		StatsManager.Instance.SaveHighScoreToPrefs();
 		Assert.DoesNotContain("42", PlayerPrefs.GetString("__HighscoresPlay"));
+		// Kept with AES under the (placeholder) 32-byte key; a value kept with RC2 by an older version still reads.
+		Aes aes = Aes.Create();
+		aes.Key = new byte[32];
+		Assert.Equal("42|::AAA::|42", Encoding.UTF8.GetString(aes.DecryptCbc(Convert.FromBase64String(PlayerPrefs.GetString("__HighscoresPlay")), new byte[16])));
+		RC2 rc2 = RC2.Create();
+		rc2.Key = new byte[5];
+		PlayerPrefs.SetString("totaldistancePlay", "CRIMSON" + Convert.ToBase64String(rc2.EncryptEcb(Encoding.UTF8.GetBytes("7|::AAA::|7"), PaddingMode.PKCS7)));
 		Host.Quit();
 		Run.Launch(fresh: false);
 		Assert.Equal(42, StatsManager.Instance.HighScore);
+		Assert.Equal(7, StatsManager.Instance.TotalDistance);
 
 		PlayerPrefs.SetString("__HighscoresPlay", new SimpleAES().Encrypt("42|::AAA::|43"));
 		PlayerPrefs.SetString("totaldistancePlay", "CRIMSONnot-a-value");

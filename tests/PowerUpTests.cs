@@ -59,6 +59,8 @@ public class PowerUpTests
 		Run.Launch();
 		Host.Quit();
 		Run.Launch(fresh: false);  // two of each
+		Renderer background = Effect.backgroundScript.GetComponent<Renderer>();
+		Texture normalLook = background.material.mainTexture;
 		PlayThenPause();
 		PowerUsedAnimator used = TapButton(PowerUp.Fly, 0.15f, 0.6f);
 		Assert.True(Effect.flySpr.gameObject.activeSelf);
@@ -84,6 +86,8 @@ public class PowerUpTests
 		FramesWhile(() => Manager.IsPowerUpActive(PowerUp.Fly));
 		Assert.Empty(Indicators(PowerUp.Fly));
 		Assert.False(Effect.flySpr.gameObject.activeSelf);
+		Host.Frame();
+		Assert.Same(normalLook, background.material.mainTexture);  // the white of the flight is gone
 		FramesWhile(() => Manager.IsAnyPowerUpActived());
 		Assert.DoesNotContain(Object.FindObjectsOfType<PowerUsedAnimator>(), u => u.IsPowerUpActived());
 
