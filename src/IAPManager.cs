@@ -15,6 +15,8 @@ public class IAPManager : MonoBehaviour, IProductEvents
 	/// </summary>
 	private void OnLevelWasLoaded(int level)
 	{
+		// Scenes without a pause screen (Loading) have no buttons to find.
+		if(GameObject.FindWithTag("PauseScreen") == null) return;
 		foreach(Transform t in GameObject.FindWithTag("PauseScreen").transform)
 		{
 			if(t.CompareTag("RemoveAdsButton"))

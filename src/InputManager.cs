@@ -116,12 +116,9 @@ public class InputManager : MonoBehaviour {
                 else if (touchPhase == TouchPhase.Ended || touchPhase == TouchPhase.Canceled)
                 {
                     clickable.OnClickEnded();
-                    // Ending on a clickable that was never pressed clears the list instead of
-                    // cancelling the others.
                     if (!m_clickableTouched.Remove(clickable))
                     {
                         Debug.LogWarning("removing element not in array");
-                        m_clickableTouched.Clear();
                     }
 					// Every other clickable still held gets a cancel when the touch ends.
 					m_clickableTouched.ForEach( v=>{v.OnClickCanceled();});

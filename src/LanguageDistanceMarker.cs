@@ -64,7 +64,7 @@ public class LanguageDistanceMarker : MonoBehaviour {
 			case (int)LanguageManager.Language.DE: return "vor " + score + " Stunden"; 
 			case (int)LanguageManager.Language.KR: return score + "시간 전"; 
 			case (int)LanguageManager.Language.PL: return score + " godzin temu";
-			case (int)LanguageManager.Language.ES: return score + " hace horas";
+			case (int)LanguageManager.Language.ES: return "Hace " + score + " horas";
 		}
 		return string.Empty;
 	}

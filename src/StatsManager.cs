@@ -40,10 +40,10 @@ public class StatsManager : SingletonPerScene<StatsManager> {
 		get{ return m_timeScaleMultipler.p_value/1000000f; }
 		set{ 
 			int valueToSave =  (int)(value*1000000f);
-			if(value != m_timeScaleMultipler.p_value){
+			if(valueToSave != m_timeScaleMultipler.p_value){
 				m_timeScaleMultipler.p_value = valueToSave;
-				// This formula is not the same as the one in Score, and it does not use the score.
-				Time.timeScale = (1f+((value)/500f))*value; 
+				// The same formula as in Score, with the new multiplier.
+				Time.timeScale = (1f+(((float)Score)/500f))*value; 
 			}
 		}
 	}
@@ -70,6 +70,7 @@ public class StatsManager : SingletonPerScene<StatsManager> {
 
 	private List<int> m_historyScores;
 	private List<string> m_historyTimes;
+	private Dictionary<Transform, Action> m_markerLanguageHandlers = new Dictionary<Transform, Action>();
 	#endregion
 
 	#region Unity basics
@@ -161,6 +162,9 @@ public class StatsManager : SingletonPerScene<StatsManager> {
 	void OnDestroy(){
 		// Sets the event to an empty handler, so later raises do not call into a destroyed object.
 		OnScoreChanged = (a) => {};
+		foreach(Action handler in m_markerLanguageHandlers.Values){
+			LanguageManager.ChangeLanguage -= handler;
+		}
 	}
 	#endregion
 
@@ -246,9 +250,9 @@ public class StatsManager : SingletonPerScene<StatsManager> {
 				if((child).gameObject.CompareTag("DistanceText")){
 					child.GetComponent<TextMesh>().text = m_historyScores[minIndex]+"";
 
-					LanguageManager.ChangeLanguage+= ()=>{
+					SetMarkerLanguageHandler(child, ()=>{
 						child.GetComponent<TextMesh>().text = m_historyScores[minIndex]+"";
-					};
+					});
 				}else if((child).gameObject.CompareTag("TimeText")){
 					TimeSpan ts = new TimeSpan(minTime);
 					// Only one unit is shown: 90 s gives 1 min, 7200 s gives 2 hour, and any run a
@@ -277,11 +281,10 @@ public class StatsManager : SingletonPerScene<StatsManager> {
 					}
 					child.GetComponent<LanguageDistanceMarker>().SetTextAndScore(identifier,secOutput + "");
 
-					// The handler is added again each time the marker is reused, and it is never
-					// removed.
-					LanguageManager.ChangeLanguage+= ()=>{
+					// A reused marker's handler replaces the one of its earlier run.
+					SetMarkerLanguageHandler(child, ()=>{
 						child.GetComponent<LanguageDistanceMarker>().SetTextAndScore(identifier,secOutput + "");
-					};
+					});
 				}
 			}
 
@@ -296,6 +299,15 @@ public class StatsManager : SingletonPerScene<StatsManager> {
 
 	private void changeLanguageInDistanceMarker() {
 		
+	}
+
+	void SetMarkerLanguageHandler(Transform marker, Action handler) {
+		Action old;
+		if(m_markerLanguageHandlers.TryGetValue(marker, out old)){
+			LanguageManager.ChangeLanguage -= old;
+		}
+		m_markerLanguageHandlers[marker] = handler;
+		LanguageManager.ChangeLanguage += handler;
 	}
 
 	public void UpdateHistoryScoresAndDistance() {

@@ -24,13 +24,13 @@ public class TweenShowTxt : TweenBase {
 		{
 			if(m_parentLocalSpace)
 			{
-				DOTween.Sequence().SetId("__V71"+GetInstanceID()).Append(transform.DOLocalMoveX(move_x,floating_speed,false).SetLoops(-1, LoopType.Yoyo));
-				DOTween.Sequence().SetId("__V72"+GetInstanceID()).Append(transform.DOLocalMoveY(move_y,floating_speed*1.1f,false).SetLoops(-1, LoopType.Yoyo));
+				DOTween.Sequence().SetId("__V71"+GetInstanceID()).Append(transform.DOLocalMoveX(move_x,floating_speed,false).SetRelative().SetLoops(-1, LoopType.Yoyo));
+				DOTween.Sequence().SetId("__V72"+GetInstanceID()).Append(transform.DOLocalMoveY(move_y,floating_speed*1.1f,false).SetRelative().SetLoops(-1, LoopType.Yoyo));
 			}
 			else
 			{
-				DOTween.Sequence().SetId("__V71"+GetInstanceID()).Append(transform.DOMoveX(move_x,floating_speed,false).SetLoops(-1, LoopType.Yoyo));
-				DOTween.Sequence().SetId("__V72"+GetInstanceID()).Append(transform.DOMoveY(move_y,floating_speed*1.1f,false).SetLoops(-1, LoopType.Yoyo));
+				DOTween.Sequence().SetId("__V71"+GetInstanceID()).Append(transform.DOMoveX(move_x,floating_speed,false).SetRelative().SetLoops(-1, LoopType.Yoyo));
+				DOTween.Sequence().SetId("__V72"+GetInstanceID()).Append(transform.DOMoveY(move_y,floating_speed*1.1f,false).SetRelative().SetLoops(-1, LoopType.Yoyo));
 			}
 		}
 	}
