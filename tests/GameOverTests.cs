@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using SimpleJSON;
 using UnityEngine;
 using Xunit;
@@ -13,13 +12,6 @@ public class GameOverTests
 	static GameManager Game { get { return GameManager.Instance; } }
 
 	static Camera InputCamera { get { return Game.GetComponent<InputManager>().m_controllerCamera; } }
-
-	/// <summary>Sets a tag-manager value, as a remote container update would.</summary>
-	static void Tag(string key, string value)
-	{
-		var container = (JSONNode)typeof(GoogleTagManagerPlugin).GetField("m_container", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(GoogleTagManagerPlugin.Instance);
-		container[key] = value;
-	}
 
 	static Material TileMaterial() { return Game.m_tilesManager.m_activeTileHolder.GetComponentsInChildren<Renderer>().First().material; }
 
@@ -188,7 +180,7 @@ public class GameOverTests
 	public void RewardButtonPlaysAVideoAndAppliesTheChosenReward()
 	{
 		Run.Launch();
-		Tag("unlockNowProbability", "1");
+		Run.Tag("unlockNowProbability", "1");
 		PlayerPrefs.SetInt("ProgressScore", 100);
 		Run.Lose();
 		RewardButtonsCtrl reward = Object.FindObjectOfType<RewardButtonsCtrl>();
@@ -208,8 +200,8 @@ public class GameOverTests
 	{
 		Run.Launch();
 		RewardLogic logic = new RewardLogic();
-		Tag("unlockNowProbability", "1");
-		Tag("fastForwardProbability", "0");
+		Run.Tag("unlockNowProbability", "1");
+		Run.Tag("fastForwardProbability", "0");
 		Assert.Equal(RewardLogic.RewardType.UnlockNow, logic.DetermineRewardType(0.7f));
 		Assert.Equal(RewardLogic.RewardType.Nothing, logic.DetermineRewardType(1f));
 		Assert.Equal(RewardLogic.RewardType.Nothing, logic.DetermineRewardType(0.55f));
@@ -217,11 +209,11 @@ public class GameOverTests
 		Assert.Equal(RewardLogic.RewardType.UnlockNow, logic.DetermineRewardType(0.55f));
 		PlayerPrefs.DeleteKey("__x2");
 
-		Tag("unlockNowProbability", "0");
-		Tag("fastForwardProbability", "1");
+		Run.Tag("unlockNowProbability", "0");
+		Run.Tag("fastForwardProbability", "1");
 		Assert.Equal(RewardLogic.RewardType.FastForward, logic.DetermineRewardType(0.5f));
 		Assert.Equal(RewardLogic.RewardType.Nothing, logic.DetermineRewardType(0.95f));
-		Tag("victoryRewardType", "1");
+		Run.Tag("victoryRewardType", "1");
 		Assert.Equal(RewardLogic.RewardType.DoubleMultipler, logic.DetermineRewardType(0.5f));
 		logic.SetDoubleMultiplerTimer();
 		Assert.Equal(RewardLogic.RewardType.Nothing, logic.DetermineRewardType(0.5f));
@@ -246,7 +238,7 @@ public class GameOverTests
 		Run.Launch();
 		PlayerPrefs.SetString("_installTime", Ago(7200).ToString());
 		PlayerPrefs.SetInt("ProgressScore", 145);
-		Tag("victoryRewardType", "1");
+		Run.Tag("victoryRewardType", "1");
 		Run.Lose(E_GameState.RateMe);
 		Assert.NotNull(Object.FindObjectOfType<RateMeScreenManager>());
 		Assert.Equal(1, PlayerPrefs.GetInt("_ratedShowTimes"));

@@ -87,6 +87,13 @@ public static class Run
 
 	public static string Log { get { return s_log.ToString(); } }
 
+	/// <summary>Sets a tag-manager value, as a remote container update would.</summary>
+	public static void Tag(string key, string value)
+	{
+		var container = (JSONNode)typeof(GoogleTagManagerPlugin).GetField("m_container", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(GoogleTagManagerPlugin.Instance);
+		container[key] = value;
+	}
+
 	/// <summary>Presses the dot and holds it still for the given time, so the world scrolls.</summary>
 	public static void Play(float seconds)
 	{

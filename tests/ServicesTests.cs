@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -294,6 +295,20 @@ public class ServicesTests
 		Assert.Contains("IAPDummyAdapter Dummy Connect", Run.Log);
 	}
 
+	/// <summary>A French launch of the app from the given notification.</summary>
+	static void LaunchFromNotification(int id)
+	{
+		AndroidNotificationManager.LaunchNotificationId = id;
+		try
+		{
+			Run.Launch(fresh: false, language: SystemLanguage.French);
+		}
+		finally
+		{
+			AndroidNotificationManager.LaunchNotificationId = null;
+		}
+	}
+
 	[Fact]
 	public void LeavingTheAppSchedulesTheRemindersComingBackCancelsThemAndThePromotedOneOpensTheStore()
 	{
@@ -310,19 +325,18 @@ public class ServicesTests
 		Assert.Equal(4, Scheduled.Count);
 
 		Host.Quit();
-		AndroidNotificationManager.LaunchNotificationId = 3;
-		try
-		{
-			Run.Launch(fresh: false, language: SystemLanguage.French);
-		}
-		finally
-		{
-			AndroidNotificationManager.LaunchNotificationId = null;
-		}
+		LaunchFromNotification(3);
 		Assert.Contains("OpenURL: market://details?id=com.company.other", Run.Log);
+		// The promoted one has fired; a fourth regular reminder now takes its old id.
 		Object.FindObjectOfType<PlayFabManager>().LoadContent();
+		Run.Tag("localNotificationConfig", "n1-1;n2-3;n3-7;n1-14");
 		Run.Do("wait 0.1", "pause-app");
-		Assert.Equal(3, Scheduled.Count);
+		Assert.Equal(4, Scheduled.Count);
+		Assert.DoesNotContain("Something new", Scheduled.Select(n => n.Title));
+
+		Host.Quit();
+		LaunchFromNotification(3);
+		Assert.DoesNotContain("OpenURL", Run.Log);
 	}
 
 	/// <summary>The game side of the parser: conditions answer as set; [score] is 42.</summary>
@@ -350,6 +364,17 @@ public class ServicesTests
 		Assert.Equal(new[] { "A|a 42|86400", "B|b|172800" }, Parse("n1-1;n2;n9-1;n3-x;n3-1-2;n2-2", texts, true));
 		Assert.Equal(new[] { "B|b else|86400", "C else|c 42|259200" }, Parse("n1-1;n2-1;n3-3", texts, false));
 		Assert.Empty(Parse("", texts, true));
+		// A fraction of a day reads the same where the decimal separator is a comma.
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			Assert.Equal(new[] { "A|a 42|43200" }, Parse("n1-0.5", texts, true));
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
 	}
 
 	[Fact]

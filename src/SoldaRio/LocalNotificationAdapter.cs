@@ -76,6 +76,8 @@ namespace SoldaRio
 		private void UpdateNotification()
 		{
 			Singleton<AndroidNotificationManager>.Instance.CancelAllLocalNotifications();
+			// The promoted reminder's id is stored again below only while it is scheduled.
+			PlayerPrefs.DeleteKey(NOTIF_NOTIFICATIONID_PREFSKEY);
 
 			// Reminders are scheduled only while the "Remove Ads" amount is zero.
 			if(ProductManager.instance.GetProductInfo("Remove Ads").amount == 0)

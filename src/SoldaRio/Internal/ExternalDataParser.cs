@@ -116,7 +116,7 @@ namespace SoldaRio.Internal
 			NotificationInfo info = new NotificationInfo();
 
 			float floatMultiplier;
-			if(!float.TryParse(timeModifierString, out floatMultiplier))
+			if(!float.TryParse(timeModifierString, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out floatMultiplier))
 			{
 				Debug.LogWarning("Cannot Parse float");
 				return null;
