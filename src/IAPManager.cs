@@ -16,8 +16,9 @@ public class IAPManager : MonoBehaviour, IProductEvents
 	private void OnLevelWasLoaded(int level)
 	{
 		// Scenes without a pause screen (Loading) have no buttons to find.
-		if(GameObject.FindWithTag("PauseScreen") == null) return;
-		foreach(Transform t in GameObject.FindWithTag("PauseScreen").transform)
+		GameObject pauseScreen = GameObject.FindWithTag("PauseScreen");
+		if(pauseScreen == null) return;
+		foreach(Transform t in pauseScreen.transform)
 		{
 			if(t.CompareTag("RemoveAdsButton"))
 			{
