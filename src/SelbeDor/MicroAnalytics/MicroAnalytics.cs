@@ -1,115 +1,253 @@
-using UnityEngine;
-using SimpleJSON;
 using System;
+using UnityEngine;
+using System.Collections.Generic;
+using UnityEngine.Networking;
+using SimpleJSON;
 
 namespace SelbeDor.MicroAnalytics
 {
 	/// <summary>
-	/// One batch of events with user, game, version and session data, kept as a single JSON tree.
+	/// Collects events into numbered packs saved in PlayerPrefs; packs from firstPackId up to
+	/// before currentPackId wait for upload.
 	/// </summary>
-	internal class EventsPack 
+	internal class MicroAnalytics : SingletonPerScene<MicroAnalytics>
 	{
-		private static string USER_ID_KEYWORD = "userId";
-		private static string OS_KEYWORD = "operatingSystem";
-		private static string GAME_ID_KEYWORD = "gameId";
-		private static string APP_VERSION_KEYWORD = "appVersion";
-		private static string SESSION_ID = "sessionId";
-		private static string GUID_KEYWORD = "eventPackId";
-		private static string EVENTS_PACK_KEYWORD = "eventPack";
-		private static string EVENTS_KEYWORD = "events";
-		private static string VARIANTS_KEYWORD = "variants";
+		private static string FIRST_PACK_ID = "MICROANALYTICS_FIRST_PACK_ID";
+		private static string CURRENT_PACK_ID = "MICROANALYTICS_CURRENT_PACK_ID";
+		private static string PACK_CONTENTS_PREFIX = "MICROANALYTICS_PACK_";
+		
+		private static string USER_ID_KEY = "MICROANALYTICS_USER_ID";
+		[SerializeField]
+		private bool isDebugMode;
 
-		// Values members
-		private JSONNode rootNode = new JSONClass();
+		private int currentPackId;
+		private int firstPackId = 1;
+		private int eventsBeforeSavingToDisk = 3;
+		private EventsPack currentEventsPack;
+		
+		private DateTime lastTimeEventsSent;
 
-		// Constructor just for deserializing
-		public EventsPack(string jsonData)
-		{		
-			// Text that does not parse leaves an empty root, so Length becomes 0 and the stored
-			// pack is discarded.
-			JSONNode node = JSONNode.Parse(jsonData);
-			if(node != null) this.rootNode = node;	
-		}
+		private string userID;
+		private string gameBundleID;
+		private string appVersion;
+		private string sessionID;
 
-		// Constructor for user info
-		public EventsPack(string userId, string gameId, string appVersion, string sessionId)
-		{
-			this.rootNode[USER_ID_KEYWORD] = userId;
-			this.rootNode[GAME_ID_KEYWORD] = gameId;
-			this.rootNode[APP_VERSION_KEYWORD] = appVersion;
-			this.rootNode[SESSION_ID] = sessionId;
-			this.rootNode[GUID_KEYWORD] = System.Guid.NewGuid().ToString();
-			// Indexing a key that does not exist yet creates the nested eventPack object.
-			this.rootNode[EVENTS_PACK_KEYWORD][OS_KEYWORD] =  "Android";
-		}
+		protected override void Awakened()
+		{	
+			// Restores the upload queue bounds so packs saved in earlier runs are still sent.
+			firstPackId = PlayerPrefs.GetInt(FIRST_PACK_ID, 1);
+			currentPackId = PlayerPrefs.GetInt(CURRENT_PACK_ID, 0);
 
-		#region Getters
-		public string UserID
-		{
-			get { return this.rootNode[USER_ID_KEYWORD]; }
-		}
+			gameBundleID = Application.identifier;
+			appVersion = Application.version;
+			sessionID = System.Guid.NewGuid().ToString();
+			lastTimeEventsSent = System.DateTime.UtcNow;
+			
+			// Debug mode uses a fixed user id; otherwise a stored id is reused, or a new one is
+			// created and saved.
+			userID = isDebugMode ? "ANDROID_TEST_USER" : PlayerPrefs.GetString(USER_ID_KEY, string.Empty);
+			if(userID.Equals(string.Empty) || null == userID)
+			{
+				userID = CommonMethods.GetUserID();
+				PlayerPrefs.SetString(USER_ID_KEY, userID);
+			}
+			
+			CreateNewEventsPack();
+		}	
 
-		public string GameId
+		void Update()
 		{
-			get { return this.rootNode[GAME_ID_KEYWORD];}
-		}
-		public string AppVersion
-		{
-			get { return this.rootNode[APP_VERSION_KEYWORD]; }
-		}
-		public string SessionId 
-		{
-			get { return this.rootNode[SESSION_ID]; }
+			// A pack from a different session is closed off so events from separate sessions are
+			// never mixed.
+			if(IsTimeToPushEvents() || currentEventsPack.SessionId != sessionID) PushAllEvents();
 		}
 
-		public string GetJSON()
+		private bool IsTimeToPushEvents()
 		{
-			return this.rootNode.ToString();
+			return (DateTime.UtcNow - lastTimeEventsSent).TotalSeconds >= new ParameterCustomizer().MicroAnalyticsSendTimeSpan;
 		}
-		public JSONNode GetRoot()
+
+		private void CreateNewEventsPack()
 		{
-			return this.rootNode;
+			lastTimeEventsSent = DateTime.UtcNow;
+			currentEventsPack = new EventsPack(userID, gameBundleID, appVersion, sessionID);
+			// The previous id stays below currentPackId and becomes uploadable, and the new pack
+			// gets the next id.
+			currentPackId++;
+			
+			PlayerPrefs.SetInt(CURRENT_PACK_ID, currentPackId);
+			// Writes the new empty pack straight away so the slot exists even before any event is
+			// logged.
+			Save();
+		}
+
+		#region ★Export Methods★
+		// Constructor methods
+		private static Event CreateEvent(string category, string action, string label)
+		{
+			Event eventObj = SingletonPerScene<MicroAnalytics>.Instance.CreateEventImpl();
+			eventObj.Add("category", category);
+			eventObj.Add("action", action);
+			eventObj.Add("label", label);
+			return eventObj;
+		}
+
+		private static Event CreateEvent(string category, string action, string label, Dictionary<string,object> dictionary)
+		{
+			Event eventObj = CreateEvent(category, action, label);
+			if(dictionary != null)
+			{
+				foreach (var item in dictionary)
+				{
+					eventObj.Add(item.Key, item.Value);
+				}	 
+			}
+			return eventObj;
+		}
+
+		private static Event CreateEvent(string category, string action, string label, float value, Dictionary<string,object> dictionary)
+		{
+			Event eventObj = CreateEvent(category, action, label, dictionary);
+			eventObj.Add("value", value);
+			return eventObj;
+		}
+
+		// Logger methods
+		public static void LogEvent(string category, string action, string label, Dictionary<string,object> dictionary = null)
+		{
+			// Each event is saved right after it is logged, so an app kill loses at most the
+			// current call.
+			CreateEvent(category, action, label, dictionary);
+
+			// それから保存する。
+			SingletonPerScene<MicroAnalytics>.Instance.Save();
+		}
+
+		public static void LogEvent(string category, string action, string label, float value, Dictionary<string,object> dictionary = null)
+		{
+			CreateEvent(category, action, label, value, dictionary);
+			
+			// それから保存する。
+			SingletonPerScene<MicroAnalytics>.Instance.Save();
+		}
+
+		public static void LogEvent(string category, string action, Dictionary<string,object> dictionary = null)
+		{
+			CreateEvent(category, action, dictionary);
+			
+			// それから保存する。
+			SingletonPerScene<MicroAnalytics>.Instance.Save();
+		}
+		private static Event CreateEvent(string category, string action, Dictionary<string,object> dictionary)
+		{
+			Event eventObj = CreateEvent(category, action);
+			if(dictionary != null)
+			{
+				foreach (var item in dictionary)
+				{
+					eventObj.Add(item.Key, item.Value);
+				}	 
+			}
+			return eventObj;
+		}
+
+		private static Event CreateEvent(string category, string action)
+		{
+			Event eventObj = SingletonPerScene<MicroAnalytics>.Instance.CreateEventImpl();
+			eventObj.Add("category", category);
+			eventObj.Add("action", action);
+			return eventObj;
+		}
+
+		public static void PushAllEvents()
+		{
+			// An empty pack is kept open so no empty packs get queued.
+			if(null == SingletonPerScene<MicroAnalytics>.Instance.currentEventsPack || SingletonPerScene<MicroAnalytics>.Instance.currentEventsPack.Length == 0) return;
+			// パックを変更する。
+			SingletonPerScene<MicroAnalytics>.Instance.CreateNewEventsPack();
 		}
 		#endregion
 
-		public int Length
+		#region Utility Methods
+		private Event CreateEventImpl()
 		{
-			get { 
-				// Reading a missing events key yields an empty array, so a new pack reports 0.
-				return this.rootNode[EVENTS_PACK_KEYWORD][EVENTS_KEYWORD].AsArray.Count;
+			// 現在のパックにイベントを追加する。
+			return currentEventsPack.CreateEvent();
+		}
+
+		public void Save()
+		{
+			// Overwrites the current pack's slot with its complete JSON each time.
+			PlayerPrefs.SetString(PACK_CONTENTS_PREFIX + currentPackId, currentEventsPack.GetJSON());
+		}
+
+		public EventsPack GetPackToUpload()
+		{
+			// 発行対象のPackが存在するかどうか
+			if(firstPackId < currentPackId)
+			{
+				// 発行する。
+				string contentStr = PlayerPrefs.GetString(PACK_CONTENTS_PREFIX + firstPackId,string.Empty);
+				EventsPack returnPack = new EventsPack(contentStr);
+				// A missing or empty stored pack is skipped: the queue start moves on and null
+				// comes back for this round.
+				if(returnPack.Length > 0) return returnPack;
+				else 
+				{
+					firstPackId++;
+					PlayerPrefs.SetInt(FIRST_PACK_ID, firstPackId);
+					PlayerPrefs.DeleteKey(PACK_CONTENTS_PREFIX + (firstPackId - 1));
+					return null;
+				}
+			}
+			else return null;
+		}
+
+		public int GetNumberOfWaitingPacks()
+		{
+			// For example firstPackId 3 and currentPackId 7 means packs 3 to 6 are waiting.
+			return currentPackId - firstPackId;
+		}
+
+		/// <summary>
+		/// Removes the oldest waiting pack whether or not it was actually sent.
+		/// </summary>
+		public void ConfirmPackUploaded()
+		{
+			if(firstPackId < currentPackId)
+			{
+				string contentStr = PlayerPrefs.GetString(PACK_CONTENTS_PREFIX + firstPackId,string.Empty);
+				Debug.Log(contentStr);
+
+				firstPackId++;
+				PlayerPrefs.SetInt(FIRST_PACK_ID, firstPackId);
+				PlayerPrefs.DeleteKey(PACK_CONTENTS_PREFIX + (firstPackId - 1));
 			}
 		}
 
-		public Event CreateEvent()
-		{
-			Event eventObj = new Event();
-			// The event is added by reference, so fields set on it later still end up in this
-			// pack.
-			this.rootNode[EVENTS_PACK_KEYWORD][EVENTS_KEYWORD].AsArray.Add(eventObj);
-			return eventObj;
-		}
+		
+
+		#endregion
 	}
 
-	internal class EventsPackRequest
+	internal class Event : JSONClass
 	{
-		private static string SENT_TIME_KEYWORD = "sentTime";
-		private static string EVENTS_PACK_KEYWORD = "eventPack";
-
-		// Values members
-		private JSONNode rootNode = new JSONClass();
-
-		// Request content constructor
-		public EventsPackRequest(EventsPack eventsPack)
+		public Event()
 		{
-			// Shares the pack's root node, so sentTime is also written into the pack itself.
-			this.rootNode = eventsPack.GetRoot();
-			// UTC time with seven fractional digits and a literal Z.
-			this.rootNode[SENT_TIME_KEYWORD] = System.DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffffffZ");
+			// Each event is stamped with its own UTC creation time.
+			this["eventTime"] = System.DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffffffZ");
 		}
 
-		public string GetJSON()
+		public Event Add(string key, object value)
 		{
-			return this.rootNode.ToString();
+			// Bools are written as lowercase true/false; other values use ToString, so a null
+			// value throws.
+			if(value.GetType() == typeof(bool)){
+				this[key] = ((bool)value) ? "true" : "false";
+			}else{
+				this[key] = value.ToString();
+			}
+			return this;
 		}
 	}
 }
