@@ -20,8 +20,8 @@ public class RateMeLikeMe : SingletonPerScene<RateMeLikeMe>
     }
 
     /// <summary>
-    /// True only if forced, or when two days have passed since the last prompt, a rate or like
-    /// prompt is left, the install is over a day old, the score beats the minimum or a segment
+    /// True only if forced, or when a day has passed since the last prompt, a rate or like prompt
+    /// is left, the install is over an hour old, the score beats the minimum or a segment
     /// unlocked, and the last ad was over 100 seconds ago.
     /// </summary>
     public bool IsRateMeTime(int scores, bool isNewSegmentUnlocked)
@@ -31,23 +31,23 @@ public class RateMeLikeMe : SingletonPerScene<RateMeLikeMe>
         long installTicks = long.Parse(PlayerPrefs.GetString("_installTime", "0"));
         TimeSpan installTimeSpan = new TimeSpan(curTicks - installTicks);
 
-        // Counts seconds: "day" is 3600, one hour, and "twoDays" is 86400, one day.
-        long day = 60 * 60;
-        long twoDays = day * 24;
+        // In seconds.
+        long hour = 60 * 60;
+        long day = hour * 24;
 
         long lastTicks = long.Parse(PlayerPrefs.GetString("_rateMeLastTime", "0"));
         TimeSpan span = new TimeSpan(curTicks - lastTicks);
 
         long lastAdShownTicks = long.Parse(PlayerPrefs.GetString("_adsShownTime", "0"));
-        TimeSpan ticksFromLastAdShown = new TimeSpan(curTicks - lastAdShownTicks);
+        TimeSpan lastAdShownSpan = new TimeSpan(curTicks - lastAdShownTicks);
         
         return m_showAlways || (
-            span.TotalSeconds > twoDays
+            span.TotalSeconds > day
             && ( PlayerPrefs.GetInt("_ratedShowTimes", 0) < 3
                     || PlayerPrefs.GetInt("_likedShowTimes", 0) < 1) 
-            && installTimeSpan.TotalSeconds > day
+            && installTimeSpan.TotalSeconds > hour
             && (m_minimumScores < scores || isNewSegmentUnlocked)
-            && ticksFromLastAdShown.TotalSeconds > 100
+            && lastAdShownSpan.TotalSeconds > 100
         );
     }
 
