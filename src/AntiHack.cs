@@ -11,29 +11,29 @@ public abstract class AntiHackBase<T>
 	protected void SaveToDisc ()
 	{
 		SimpleAES simpleAES = new SimpleAES ();
-		string value = simpleAES.Encrypt (this.p_value.ToString () + "|::AAA::|" + this.p_value.ToString ());
+		string value = simpleAES.Encrypt (this.p_value.ToString () + DELIMITER + this.p_value.ToString ());
 		PlayerPrefs.SetString (this.m_key, value);
 	}
 
-	protected void LoadFromDisc (AntiHackBase<T>.ParserDelegate ParserFunc)
+	protected void LoadFromDisc (ParserDelegate parserFunc)
 	{
 		SimpleAES simpleAES = new SimpleAES ();
-		string @string = PlayerPrefs.GetString (this.m_key, "|::AAA::||::AAA::|");
-		if (@string.Equals ("|::AAA::||::AAA::|")) {
+		string stored = PlayerPrefs.GetString (this.m_key, DELIMITER + DELIMITER);
+		if (stored.Equals (DELIMITER + DELIMITER)) {
 			this.p_value = default(T);
 		} else {
-			string input = simpleAES.Decrypt (@string);
-			string[] array = input == null ? new string[0] : input.Split (new string[]{
-				"|::AAA::|"
+			string decrypted = simpleAES.Decrypt (stored);
+			string[] parts = decrypted == null ? new string[0] : decrypted.Split (new string[]{
+				DELIMITER
 			}, StringSplitOptions.RemoveEmptyEntries);
-			if (array.Length >= 2 && array [0].Equals (array [1])) {
-				this.p_value = ParserFunc (array [0]);
+			if (parts.Length >= 2 && parts [0].Equals (parts [1])) {
+				this.p_value = parserFunc (parts [0]);
 			} else {
 				this.p_value = default(T);
-				if (array.Length < 2) {
+				if (parts.Length < 2) {
 					Debug.LogError ("CHEATER ");
 				} else {
-					Debug.LogError ("CHEATER " + array [0] + "::" + array [1]);
+					Debug.LogError ("CHEATER " + parts [0] + "::" + parts [1]);
 				}
 			}
 		}
@@ -75,8 +75,6 @@ public class AntiHackInt : AntiHackBase<int>
 
 	private string m_strValue;
 
-	private static AntiHackBase<int>.ParserDelegate gf;
-
 	public AntiHackInt ()
 	{
 	}
@@ -91,28 +89,28 @@ public class AntiHackInt : AntiHackBase<int>
                 Debug.LogWarning("returned 0,1");
 				return 0;
             }
-			string[] array = this.m_strValue.Split (new string[]{
+			string[] parts = this.m_strValue.Split (new string[]{
                 UNIQUE_DELIMITER
 			}, StringSplitOptions.RemoveEmptyEntries);
-            if(array.Length != 2)
+            if(parts.Length != 2)
             {
                 Debug.LogWarning("returned 0,31");
                 return 0;
             }
-			int num = int.Parse (array [0]);
-			int num2 = int.Parse (array [1]);
-            num ^= XOR_KEY;
-            num2 ^= dynamicXor;
-			if (num == num2) {
-				return num;
+			int fixedPart = int.Parse (parts [0]);
+			int dynamicPart = int.Parse (parts [1]);
+            fixedPart ^= XOR_KEY;
+            dynamicPart ^= dynamicXor;
+			if (fixedPart == dynamicPart) {
+				return fixedPart;
 			}
 			return 0;
 		}
 
 		set {
-            int num = value ^ XOR_KEY;
-            int num2 = value ^ dynamicXor;
-            this.m_strValue = string.Concat(num, UNIQUE_DELIMITER, num2);
+            int fixedXored = value ^ XOR_KEY;
+            int dynamicXored = value ^ dynamicXor;
+            this.m_strValue = string.Concat(fixedXored, UNIQUE_DELIMITER, dynamicXored);
 		}
 	}
 
