@@ -130,7 +130,6 @@ public class Background : MonoBehaviour
         transform.localScale += ((topRight.y - height_to_cam_vertical) / (height_to_cam_vertical / transform.localScale.y)) * Vector3.up;
 
         var heightScale = transform.localScale.y / oldScale.y;
-        var widthScale = transform.localScale.x / oldScale.x;
 
         // Width tiling follows the aspect ratio and height tiling follows the added height, so the
         // pattern keeps its proportions instead of stretching.

@@ -633,9 +633,7 @@ public class GameManager : SingletonPerScene<GameManager>
     {
         yield return new WaitForSeconds(0.2f);
 
-        AsyncOperation asyncOp = null;
-
-        asyncOp = SceneManager.LoadSceneAsync("GameOverRank", LoadSceneMode.Additive);
+        AsyncOperation asyncOp = SceneManager.LoadSceneAsync("GameOverRank", LoadSceneMode.Additive);
 
         // The scene loads in the background but stays inactive until the delay has run.
         asyncOp.allowSceneActivation = false;

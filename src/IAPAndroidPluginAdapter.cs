@@ -11,7 +11,6 @@ public class IAPAndroidPluginAdapter : MonoBehaviour, IStoresMethod {
     {
         m_lastConnectTime = Time.time;
         m_storeManager = GetComponent<ProductStoreManager>();
-        AN_InAppClient cl = AndroidInAppPurchaseManager.Client;
         m_storeManager.OnPurchaseEvent += (s) => 
             { 
                 if (!p_IsConnected && m_lastConnectTime + 60 < Time.time)
@@ -74,9 +73,8 @@ public class IAPAndroidPluginAdapter : MonoBehaviour, IStoresMethod {
         }
     }
 
-    void OnRetrieveProductsFinished(BillingResult e)
+    void OnRetrieveProductsFinished(BillingResult result)
     {
-        BillingResult result = e;
         AndroidInAppPurchaseManager.ActionRetrieveProducsFinished -= OnRetrieveProductsFinished;
         if (result.IsSuccess)
         {

@@ -8,7 +8,6 @@ public class LanguageParentManager : MonoBehaviour
 	
 	void Start()
 	{
-		languageList = new List<Language>();
 		// Includes inactive children, since all but one are switched off.
 		languageList = GetComponentsInChildren<Language>(true).ToList();
 		

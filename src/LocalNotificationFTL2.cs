@@ -23,7 +23,6 @@ public class LocalNotificationFTL2 : MonoBehaviour, ILocalNotificationPerGame {
 			return true;
 		}
 		
-		List<TileMap> allTileMapList = SingletonPerScene<GameManager>.Instance.m_tilesManager.m_allTiles.ToList();
 		bool p_allUnlocked = SingletonPerScene<GameManager>.Instance.m_tilesManager.TileToUnlock == null;
 		int currentScore = SingletonPerScene<StatsManager>.Instance.Score;
 		int currentDistance = SingletonPerScene<StatsManager>.Instance.TotalDistance;
@@ -61,7 +60,6 @@ public class LocalNotificationFTL2 : MonoBehaviour, ILocalNotificationPerGame {
 		List<TileMap> allTileMapList = SingletonPerScene<GameManager>.Instance.m_tilesManager.m_allTiles.ToList();
 		int numUnlockedLevels = allTileMapList.Count(v => v.IsUnlocked && v.m_scoreToUnlock != -1);
 		int numRemaingLockedLevels = allTileMapList.Count(v => !v.IsUnlocked);
-		int numRemaingLockedLevelsByScore = allTileMapList.Count(v => v.m_scoreToUnlock != -1);
 
 		int nextLevelLockedPoint = 0;
 		if(SingletonPerScene<GameManager>.Instance.m_tilesManager.TileToUnlock != null)

@@ -175,8 +175,6 @@ public class PowerUpEffect : MonoBehaviour
 			yield return 0;
 		}
 
-		Vector3 charPos = CharacterDot.Instance.transform.position;
-
 		flySpr.transform.DOScale(new Vector3(12f, 12f, 1f), 0.4f).SetEase(Ease.InCubic);
 		yield return new WaitForSeconds(0.4f);
 

@@ -65,8 +65,7 @@ public class SimpleAES
     public string Encrypt (string unencrypted)
     {
         // AES output goes without the prefix, which marks the older RC2 strings that Decrypt still reads.
-        string ret = Convert.ToBase64String (Encrypt (encoder.GetBytes (unencrypted)));
-        return ret;
+        return Convert.ToBase64String (Encrypt (encoder.GetBytes (unencrypted)));
     }
 
 
@@ -129,10 +128,8 @@ public class SimpleAES
 
     private byte[] DecryptRC2 (byte[] buffer)
     {
-        byte[] returndata = null;
         decryptor = rc2crypto.CreateDecryptor (keyUsa, vectorUsa);
-        returndata = Transform (buffer, decryptor);
-        return returndata;
+        return Transform (buffer, decryptor);
     }
 
     private byte[] DecryptAES (byte[] buffer)

@@ -50,9 +50,8 @@ public class SoundButton : GUIBase
 
     public override void OnClickEnded()
     {
-        bool playSound = true;
         // XOR with true flips the sound setting on each completed click.
-        SingletonPerScene<SoundManager>.Instance.IsSound ^= playSound;
+        SingletonPerScene<SoundManager>.Instance.IsSound ^= true;
 
         RefreshSprite(false);
     }

@@ -121,8 +121,6 @@ public class TeethLogic : MonoBehaviour
 		
 	private void RotateTeeth()
 	{
-		// Unused here; only the transform is rotated.
-		Rigidbody2D rbToothSaw = GetComponent<Rigidbody2D>();
 		float rotY = 0f;
 		float rotX = 0f;
 

@@ -247,7 +247,7 @@ public class TilesManager : TilesUnlocker
 
         // Snapshot taken before InitVariables reloads the unlocked ids, so only newly unlocked
         // segments get pooled below.
-        var cachedTilesId = m_gameplayTilesId.Select(v => v).ToList();
+        var cachedTilesId = m_gameplayTilesId.ToList();
         InitVariables();
 
         var allTilesWithMirrored = new List<Tile>();
