@@ -363,7 +363,7 @@ public class Background : MonoBehaviour
             r = (val & 0xFF0000) >> 16;
             g = (val & 0xFF00) >> 8;
             b = (val & 0xFF);
-            return new Color((float)r / 255f, (float)g / 255f, (float)b / 255f);
+            return new Color(r / 255f, g / 255f, b / 255f);
         }
 
         /// <summary>

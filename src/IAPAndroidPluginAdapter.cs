@@ -5,7 +5,7 @@ public class IAPAndroidPluginAdapter : MonoBehaviour, IStoresMethod {
     private float m_lastConnectTime;
     private ProductStoreManager m_storeManager;
 
-    public bool p_IsConnected { get { UnityEngine.Debug.Log("is connected to store " + AndroidInAppPurchaseManager.Client.IsConnected); return AndroidInAppPurchaseManager.Client.IsConnected; } }
+    public bool p_IsConnected { get { Debug.Log("is connected to store " + AndroidInAppPurchaseManager.Client.IsConnected); return AndroidInAppPurchaseManager.Client.IsConnected; } }
 
     void Awake()
     {

@@ -91,9 +91,9 @@ public class InputManager : MonoBehaviour {
     /// </summary>
     private Vector2 ClampTouchPosition(Vector3 inputPos)
     {
-        Vector2 pos = m_controllerCamera.ScreenToViewportPoint((Vector3)inputPos);
+        Vector2 pos = m_controllerCamera.ScreenToViewportPoint(inputPos);
         pos = Vector2.Max(m_lowerMoveVPBorder, Vector2.Min(m_upperMoveVPBorder, pos));
-        return m_controllerCamera.ViewportToScreenPoint((Vector3)pos);
+        return m_controllerCamera.ViewportToScreenPoint(pos);
     }
 
     private void processInput( TouchPhase touchPhase, Vector2 touchPosition)

@@ -241,7 +241,7 @@ public class IronSourceRewardAd :MonoBehaviour, IRewardAd {
         }
         else
         {
-            StartCoroutine(RealTimeInvoke(new System.Action(NotifyResult), 0.8f));
+            StartCoroutine(RealTimeInvoke(NotifyResult, 0.8f));
         }
         Debug.Log("RewardSonic: OnAdClosed");
         if (performLoadAdCor == null)

@@ -70,7 +70,7 @@ public class LanguageManager : MonoBehaviour {
 	{
 		// Steps through the enum in order and wraps after the last, e.g. ES (6) + 1 = 7 >= 7
 		// names, so it goes back to EN.
-		if(PlayerPrefs.GetInt("Language", (int)Language.EN)+1 >= Enum.GetNames(typeof(LanguageManager.Language)).Length)
+		if(PlayerPrefs.GetInt("Language", (int)Language.EN)+1 >= Enum.GetNames(typeof(Language)).Length)
 		{
 			PlayerPrefs.SetInt("Language", (int)Language.EN);
 		}

@@ -26,7 +26,7 @@ public class LanguageParentManager : MonoBehaviour
 		bool isFind = false;
 		foreach(Language lang in languageList)
 		{
-			if((int)(lang.LanguageProp) == PlayerPrefs.GetInt("Language"))
+			if((int)lang.LanguageProp == PlayerPrefs.GetInt("Language"))
 			{
 				lang.gameObject.SetActive(true);
 				isFind = true;

@@ -61,7 +61,7 @@ public class PowerButtonAnimator : MonoBehaviour
 	public bool IsOnScreen()
 	{
 		// On screen means within 100 local units of the slot; the parked x of 151 fails this test.
-		return Mathf.Abs(transform.localPosition.x) < 20f * 5;
+		return Mathf.Abs(transform.localPosition.x) < 100f;
 	}
 
 

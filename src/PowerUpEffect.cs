@@ -153,7 +153,7 @@ public class PowerUpEffect : MonoBehaviour
 			// gameplay.
 			if (GameManager.Instance.GameState == E_GameState.Gameplay)
 			{
-				t += Time.deltaTime / 1f;
+				t += Time.deltaTime;
 				// t*2-1 is negative for the first half second, so Lerp clamps it at 0.6 and speed
 				// only returns in the last 0.5 s.
 				StatsManager.Instance.TimeScaleMultipler = Mathf.Lerp(0.6f, 1f, t * 2f - 1f);

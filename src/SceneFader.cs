@@ -34,7 +34,7 @@ public class SceneFader : MonoBehaviour
 
 	public void RestartShadersAndAlpha(Transform tilesHolder)
 	{
-		(from v in tilesHolder.GetComponentsInChildren<MonoBehaviour>() select v)
+		tilesHolder.GetComponentsInChildren<MonoBehaviour>()
 			.ToList().ForEach(v => v.enabled = true);
 
 		foreach (KeyValuePair<Renderer, Shader> kvp in m_fadedDict)
@@ -72,14 +72,14 @@ public class SceneFader : MonoBehaviour
 
 	IEnumerator GameOverSequence(Transform tilesHolder, E_GameState prevGamestate)
 	{
-		(from v in tilesHolder.GetComponentsInChildren<MonoBehaviour>() select v)
+		tilesHolder.GetComponentsInChildren<MonoBehaviour>()
 			.ToList().ForEach(v => v.enabled = false);
 
 		// No pause when coming from Resurrect; otherwise wait 1.2 seconds.
 		yield return new WaitForSeconds(prevGamestate == E_GameState.Resurrect ? 0f : 1.2f);
 
 		float t = 0;
-		List<Renderer> renderers = (from v in tilesHolder.GetComponentsInChildren<Renderer>() select v).ToList();
+		List<Renderer> renderers = tilesHolder.GetComponentsInChildren<Renderer>().ToList();
 		// Shaders are recorded before the swap so a restart can put them back.
 		renderers.ForEach(v => m_fadedDict.Add(v, v.material.shader));
 		m_otherObjectsToFade.ForEach( v => {renderers.Add(v.GetComponent<Renderer>());});

@@ -97,7 +97,7 @@ public class SegmentStartup : MonoBehaviour {
 			// t goes from 0 to 1 in about 2.5 s, so _Fill falls from 10 to 0 over that time.
 			t += Time.deltaTime / 2.5f;
 				foreach(var item in dictMeshes){
-					item.Key.GetComponent<Renderer>().material.SetFloat("_Fill", Mathf.Lerp( 10, 0, t * 1f));	
+					item.Key.GetComponent<Renderer>().material.SetFloat("_Fill", Mathf.Lerp( 10, 0, t));	
 				}			
 			yield return 0;
 		}

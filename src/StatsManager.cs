@@ -27,7 +27,7 @@ public class StatsManager : SingletonPerScene<StatsManager> {
 						Time.timeScale = 1f;	
 					}else{
 						// Game speed rises with score: at 500 with multiplier 1, timeScale = 2.
-						Time.timeScale = (1f+(((float)value)/500f))*TimeScaleMultipler;
+						Time.timeScale = (1f+(value/500f))*TimeScaleMultipler;
 					}
 
 				}
@@ -43,7 +43,7 @@ public class StatsManager : SingletonPerScene<StatsManager> {
 			if(valueToSave != m_timeScaleMultipler.p_value){
 				m_timeScaleMultipler.p_value = valueToSave;
 				// The same formula as in Score, with the new multiplier.
-				Time.timeScale = (1f+(((float)Score)/500f))*value; 
+				Time.timeScale = (1f+(Score/500f))*value; 
 			}
 		}
 	}
@@ -134,8 +134,8 @@ public class StatsManager : SingletonPerScene<StatsManager> {
 				if(TotalDistance > 2500){
 					// Distance is rounded down to a whole 5000 (12345 becomes 10000); the value is
 					// high score as a percent of the distance.
-					GoogleAnalyticsV4.instance.LogEvent("ScoresRatio", "" + (TotalDistance/5000*5000),(TotalDistance/5000*5000).ToString(),Convert.ToInt32(((float)HighScore/(float)TotalDistance)*100f));
-					SelbeDor.MicroAnalytics.MicroAnalytics.LogEvent("ScoresRatio", "" + (TotalDistance/5000*5000),(TotalDistance/5000*5000).ToString(), Convert.ToInt32(((float)HighScore/(float)TotalDistance)*100f));
+					GoogleAnalyticsV4.instance.LogEvent("ScoresRatio", "" + (TotalDistance/5000*5000),(TotalDistance/5000*5000).ToString(),Convert.ToInt32(((float)HighScore/TotalDistance)*100f));
+					SelbeDor.MicroAnalytics.MicroAnalytics.LogEvent("ScoresRatio", "" + (TotalDistance/5000*5000),(TotalDistance/5000*5000).ToString(), Convert.ToInt32(((float)HighScore/TotalDistance)*100f));
 				}
 
 				// The score is added here because TotalDistance may not include this run yet.
@@ -148,8 +148,8 @@ public class StatsManager : SingletonPerScene<StatsManager> {
 			}			
 		};
 
-		m_historyScores = PlayerPrefsX.GetIntArray("_historyScores").ToList<Int32>();
-		m_historyTimes = PlayerPrefsX.GetStringArray("_historyTimes").ToList<String>();
+		m_historyScores = PlayerPrefsX.GetIntArray("_historyScores").ToList();
+		m_historyTimes = PlayerPrefsX.GetStringArray("_historyTimes").ToList();
 	}
 
 	// Use this for initialization
@@ -239,7 +239,7 @@ public class StatsManager : SingletonPerScene<StatsManager> {
 
 			if(markerToPutPositionTo == null){
 				// If none can be reused, a new one is made at height max.
-				markerToPutPositionTo = (Transform)Instantiate(HighScore == m_historyScores[minIndex] ? m_markerHighscorePrefab : m_markerPrefab,new Vector3(0,max,2f),Quaternion.identity);
+				markerToPutPositionTo = Instantiate(HighScore == m_historyScores[minIndex] ? m_markerHighscorePrefab : m_markerPrefab,new Vector3(0,max,2f),Quaternion.identity);
 			}
 
 			markerToPutPositionTo.gameObject.SetActive(true);
@@ -247,13 +247,13 @@ public class StatsManager : SingletonPerScene<StatsManager> {
 			markerToPutPositionTo.parent = m_markersPlaceholder;
 			markerToPutPositionTo.position = new Vector3(markerToPutPositionTo.position.x, max, 2f);
 			foreach(Transform child in markerToPutPositionTo){
-				if((child).gameObject.CompareTag("DistanceText")){
+				if(child.gameObject.CompareTag("DistanceText")){
 					child.GetComponent<TextMesh>().text = m_historyScores[minIndex]+"";
 
 					SetMarkerLanguageHandler(child, ()=>{
 						child.GetComponent<TextMesh>().text = m_historyScores[minIndex]+"";
 					});
-				}else if((child).gameObject.CompareTag("TimeText")){
+				}else if(child.gameObject.CompareTag("TimeText")){
 					TimeSpan ts = new TimeSpan(minTime);
 					// Only one unit is shown: 90 s gives 1 min, 7200 s gives 2 hour, and any run a
 					// day old or more is shown in days.

@@ -36,7 +36,7 @@ public class TeethLogic : MonoBehaviour
 			curTransform.targetPos = t.localPosition;
 			// Negative t delays each tooth; with 0.07 spacing tooth 0 starts at -0.5 and tooth 3
 			// at -0.29, giving a staggered entry.
-			curTransform.t = -0.5f + (float)j * 0.07f;
+			curTransform.t = -0.5f + j * 0.07f;
 			teethTranslationInfo [j++] = curTransform;
 		}
 	}
@@ -51,7 +51,7 @@ public class TeethLogic : MonoBehaviour
 		int i = 0;
 		foreach (TeethTransform curTransform in teethTranslationInfo) 
 		{
-			curTransform.t = -0.5f + (float)i * 0.07f;
+			curTransform.t = -0.5f + i * 0.07f;
 			curTransform.obj.localPosition = curTransform.startPos;
 			i++;
 		}
@@ -67,7 +67,7 @@ public class TeethLogic : MonoBehaviour
 		{
 			// Reversed order so the last tooth leaves first; the loop ends once the last array
 			// entry reaches t = 1.
-			teethTranslationInfo [i++].t = -0.56f + (float)j * 0.07f;
+			teethTranslationInfo [i++].t = -0.56f + j * 0.07f;
 		}
 
 		StartCoroutine(HideTeethCor());

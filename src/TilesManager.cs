@@ -80,7 +80,7 @@ public class TilesManager : TilesUnlocker
             var mirroorIdStr = Enum.GetName(typeof(E_TileId), id) + "_mirror";
 
             var mirrorId = E_TileId.Segment0;
-            Boolean isContMirror = Enum.GetNames(typeof(E_TileId)).Contains(mirroorIdStr);
+            bool isContMirror = Enum.GetNames(typeof(E_TileId)).Contains(mirroorIdStr);
 
             if (isContMirror)
             {
@@ -273,7 +273,7 @@ public class TilesManager : TilesUnlocker
             var mirroorIdStr = Enum.GetName(typeof(E_TileId), id) + "_mirror";
 
             var mirrorId = E_TileId.Segment0;
-            Boolean isContMirror = Enum.GetNames(typeof(E_TileId)).Contains(mirroorIdStr);
+            bool isContMirror = Enum.GetNames(typeof(E_TileId)).Contains(mirroorIdStr);
 
             if (isContMirror)
             {
@@ -535,7 +535,7 @@ public class TilesManager : TilesUnlocker
         else
         {
             var rndIndex = UnityEngine.Random.Range(0, restList.Count);
-            id = (restList.ElementAt(rndIndex)).m_tile.m_id;
+            id = restList.ElementAt(rndIndex).m_tile.m_id;
         }
 
 
@@ -641,7 +641,7 @@ public class TileMap
     /// A segment counts as unlocked once its PlayerPrefs key exists or its score to unlock is zero
     /// or below. Setting false has no effect; a stored unlock is never cleared.
     /// </summary>
-    [HideInInspector] public bool IsUnlocked { get { return PlayerPrefs.HasKey("__is_unlocked" + m_tile.m_id) ? true : m_scoreToUnlock <= 0 ? true : false; } set { if (value) PlayerPrefs.SetInt("__is_unlocked" + m_tile.m_id, 1); } }
+    [HideInInspector] public bool IsUnlocked { get { return PlayerPrefs.HasKey("__is_unlocked" + m_tile.m_id) || m_scoreToUnlock <= 0; } set { if (value) PlayerPrefs.SetInt("__is_unlocked" + m_tile.m_id, 1); } }
     [HideInInspector] public int m_mapId;
 }
 

@@ -9,7 +9,7 @@ public class TweenSocialButtonShake : MonoBehaviour {
 
 	private void TweenAnimationOnce()
 	{
-		Sequence seq = DOTween.Sequence().OnComplete((this.TweenAnimationLoop));
+		Sequence seq = DOTween.Sequence().OnComplete(TweenAnimationLoop);
 		seq.PrependInterval(start_delay);
 	}
 

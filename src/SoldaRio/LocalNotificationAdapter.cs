@@ -104,7 +104,7 @@ namespace SoldaRio
 				{
 					// Seconds since the Unix epoch in UTC, to compare with the configured
 					// timestamp.
-					int nowTimestamp = (int)(DateTime.UtcNow.Subtract(new System.DateTime(1970, 1, 1))).TotalSeconds;
+					int nowTimestamp = (int)DateTime.UtcNow.Subtract(new DateTime(1970, 1, 1)).TotalSeconds;
 					int afterFromNow = schedNotif.timestamp - nowTimestamp;
 					// A timestamp already in the past still fires, 60 seconds from now.
 					if(afterFromNow < 0)

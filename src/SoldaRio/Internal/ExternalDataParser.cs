@@ -121,7 +121,7 @@ namespace SoldaRio.Internal
 				Debug.LogWarning("Cannot Parse float");
 				return null;
 			}
-			info.time = (int)(floatMultiplier * (float)DAY);
+			info.time = (int)(floatMultiplier * DAY);
 
 			info.useSound = jsonNode["sound_off"] == null || jsonNode["sound_off"].AsBool == false;
 
