@@ -103,12 +103,12 @@ public class PowerButtonAnimator : MonoBehaviour
 		// The curve bows to the side the character is on, mirrored by the sign of the 45 and 135
 		// degree turns.
 		int sign = CharacterDot.Instance.transform.position.x > Mathf.Epsilon ? 1 : -1;
-		Vector3 cache = Quaternion.AngleAxis(sign * 45, Vector3.forward) * (Vector3.zero - transform.localPosition);
-		Vector3 cache2 = Quaternion.AngleAxis(sign * 135, Vector3.forward) * (Vector3.zero - transform.localPosition);
+		Vector3 turned45 = Quaternion.AngleAxis(sign * 45, Vector3.forward) * (Vector3.zero - transform.localPosition);
+		Vector3 turned135 = Quaternion.AngleAxis(sign * 135, Vector3.forward) * (Vector3.zero - transform.localPosition);
 
 		// Catmull-Rom path that starts at the character, passes two control points offset around
 		// the midpoint and ends at the slot (local zero).
-		Vector3[] pathCube = { new Vector3(initPos.x, initPos.y, 0f), transform.localPosition / 2 + cache2 * 0.25f, transform.localPosition / 2 + cache * 0.25f, Vector3.zero };
+		Vector3[] pathCube = { new Vector3(initPos.x, initPos.y, 0f), transform.localPosition / 2 + turned135 * 0.25f, transform.localPosition / 2 + turned45 * 0.25f, Vector3.zero };
 
 		transform.localScale = Vector3.one * 0.2f;
 		transform.DOScale(Vector3.one, 0.8f).SetEase(Ease.InCubic).SetId(Anima5_Id + GetInstanceID());

@@ -51,8 +51,8 @@ public class SegmentStartup : MonoBehaviour {
 		Dictionary<Rigidbody2D,float> movingData = new Dictionary<Rigidbody2D, float>();
 		m_shader = Shader.Find("Custom/SolidFadeClip"); //solid
 		m_shaderTexture = Shader.Find("Custom/TextureFadeClip"); //texture
-		Shader shaderAlpha2 = Shader.Find("Custom/Texture Alpha");
-		Shader shaderAlpha3 = Shader.Find("Custom/Texture");
+		Shader textureAlphaShader = Shader.Find("Custom/Texture Alpha");
+		Shader textureShader = Shader.Find("Custom/Texture");
 
 		GetComponentsInChildren<MeshRenderer>().ToList().ForEach(v => {
 			if(v.GetComponent<Rigidbody2D>()==null){
@@ -67,7 +67,7 @@ public class SegmentStartup : MonoBehaviour {
 
 			// Textured materials get the texture fade shader, and all others get the solid one, so
 			// the fade runs on every mesh.
-			if(v.material.shader == shaderAlpha2 || v.material.shader == shaderAlpha3){
+			if(v.material.shader == textureAlphaShader || v.material.shader == textureShader){
 				v.material.shader = m_shaderTexture;
 			}else{
 				v.material.shader = m_shader;	

@@ -77,14 +77,14 @@ public class TilesManager : TilesUnlocker
         // id. Segment0 is only a placeholder when no mirror name exists; isContMirror guards it.
         var newTiles = allTilesWithMirrored.Where(tile => m_gameplayTilesId.Any(id =>
         {
-            var mirroorIdStr = Enum.GetName(typeof(E_TileId), id) + "_mirror";
+            var mirrorIdStr = Enum.GetName(typeof(E_TileId), id) + "_mirror";
 
             var mirrorId = E_TileId.Segment0;
-            bool isContMirror = Enum.GetNames(typeof(E_TileId)).Contains(mirroorIdStr);
+            bool isContMirror = Enum.GetNames(typeof(E_TileId)).Contains(mirrorIdStr);
 
             if (isContMirror)
             {
-                mirrorId = (E_TileId)Enum.Parse(typeof(E_TileId), mirroorIdStr);
+                mirrorId = (E_TileId)Enum.Parse(typeof(E_TileId), mirrorIdStr);
             }
 
             return id == tile.m_id || (isContMirror && mirrorId == tile.m_id);
@@ -105,8 +105,8 @@ public class TilesManager : TilesUnlocker
 
     private Tile GetTilePrefab(E_TileId id)
     {
-        var temp = m_allTiles.FirstOrDefault(v => v.m_tile.m_id == id);
-        return temp == null ? m_customMirroredTiles.First(v => v.m_id == id) : temp.m_tile;
+        var tileMap = m_allTiles.FirstOrDefault(v => v.m_tile.m_id == id);
+        return tileMap == null ? m_customMirroredTiles.First(v => v.m_id == id) : tileMap.m_tile;
     }
 
     public void OnEnable()
@@ -270,14 +270,14 @@ public class TilesManager : TilesUnlocker
 
         var newTiles = allTilesWithMirrored.Where(tile => m_gameplayTilesId.Any(id =>
         {
-            var mirroorIdStr = Enum.GetName(typeof(E_TileId), id) + "_mirror";
+            var mirrorIdStr = Enum.GetName(typeof(E_TileId), id) + "_mirror";
 
             var mirrorId = E_TileId.Segment0;
-            bool isContMirror = Enum.GetNames(typeof(E_TileId)).Contains(mirroorIdStr);
+            bool isContMirror = Enum.GetNames(typeof(E_TileId)).Contains(mirrorIdStr);
 
             if (isContMirror)
             {
-                mirrorId = (E_TileId)Enum.Parse(typeof(E_TileId), mirroorIdStr);
+                mirrorId = (E_TileId)Enum.Parse(typeof(E_TileId), mirrorIdStr);
             }
 
             // Skips ids that were already pooled in the last run, along with their mirrors, so no
@@ -385,19 +385,19 @@ public class TilesManager : TilesUnlocker
         }
 
         float y = float.PositiveInfinity;
-        Transform yy = null;
+        Transform lowest = null;
         foreach (Transform t in m_activeTileHolder)
         {
             if (y > t.GetComponent<Rigidbody2D>().position.y)
             {
                 y = t.GetComponent<Rigidbody2D>().position.y;
-                yy = t;
+                lowest = t;
             }
         }
 
-        if (yy)
+        if (lowest)
         {
-            m_bottomTile = yy.GetComponent<Tile>();
+            m_bottomTile = lowest.GetComponent<Tile>();
         }
         else
         {
