@@ -99,7 +99,6 @@ public class PowerButtonAnimator : MonoBehaviour
 		transform.position = charPos;
 
 		Vector3 initPos = transform.localPosition;
-		Vector3 destPos = Vector3.zero - transform.localPosition;
 		// The curve bows to the side the character is on, mirrored by the sign of the 45 and 135
 		// degree turns.
 		int sign = CharacterDot.Instance.transform.position.x > Mathf.Epsilon ? 1 : -1;
